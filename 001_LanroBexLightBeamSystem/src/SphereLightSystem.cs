@@ -9,7 +9,7 @@ namespace LanroBex.LightBeamSystem
     [RequireComponent(typeof(MeshFilter), typeof(MeshRenderer))]
     public class SphereLightSystem : MonoBehaviour
     {
-        [StyledBox("⭐ Sphere Light System", style: "logo", backgroundColor: "#008B8B", scrollbar: false,suffixIcon: false, textColor: "#FFFFFF", alignment: TextAnchor.MiddleCenter, logoHeight: 36, logoBottomMargin: 32,fontSize:16)]
+        [StyledBox("⭐ Sphere Light System", iconName: "logo", backgroundColor: "#008B8B", isFooter: false,showProperty: false, textColor: "#FFFFFF", alignment: TextAnchor.MiddleCenter, height: 36, iconSize: 32,fontSize:16)]
         public string header = "Dynamic mesh + shader preview";
 
         [Tooltip("If enabled, automatically creates and assigns a new material with the correct shader when the script is added or reset.")]
@@ -19,7 +19,7 @@ namespace LanroBex.LightBeamSystem
 
         private string _lastSelectedPreset = "";
 
-        [Separator("📜 Preset", color: "#000000", alignment: TextAnchor.MiddleLeft, fontSize: 12)]
+        [Separator("📜 Preset", textColor: "#000000", alignment: TextAnchor.MiddleLeft, fontSize: 12)]
         [InfoBox("Careful!!! If you are using a custom preset, save it before testing in game mode....")]
         [Tooltip("Choose a preset style: Torch, Headlight, Projector, Neon, or use Custom for full control.")] 
         public PresetType preset;
@@ -38,7 +38,7 @@ namespace LanroBex.LightBeamSystem
         #endregion
 
         #region Mesh Settings
-        [Separator("🛠️ Mesh Settings", color: "#000000", alignment: TextAnchor.MiddleLeft, fontSize: 12)]
+        [Separator("🛠️ Mesh Settings", textColor: "#000000", alignment: TextAnchor.MiddleLeft, fontSize: 12)]
 
         [Tooltip("Number of horizontal segments (longitudes) used to construct the sphere. Higher values give a smoother appearance but increase geometry.")]
         [Range(3, 64)]
@@ -56,7 +56,7 @@ namespace LanroBex.LightBeamSystem
 
         #region Shader Settings
 
-        [Separator("⭐ Shader Settings", color: "#000000", alignment: TextAnchor.MiddleLeft, fontSize: 12)]
+        [Separator("⭐ Shader Settings", textColor: "#000000", alignment: TextAnchor.MiddleLeft, fontSize: 12)]
         [Tooltip("Strength of the sphere's glow effect. Higher values make the light volume appear brighter and more visible.")]
         [Range(0, 200)]
         public float glowIntensity = 2f;
@@ -76,7 +76,7 @@ namespace LanroBex.LightBeamSystem
         #endregion
         
         #region Advanced Effects & Custom FX
-        [Separator("🚀 Advanced Effects", color: "#000000", alignment: TextAnchor.MiddleLeft, fontSize: 12)]
+        [Separator("🚀 Advanced Effects", textColor: "#000000", alignment: TextAnchor.MiddleLeft, fontSize: 12)]
 
         [Space(10)]
         [Tooltip("Edge (rim) color of the sphere's light effect")]
@@ -119,8 +119,8 @@ namespace LanroBex.LightBeamSystem
 
         #endregion
 
-        [Separator("⚓💪TEAM SAMPLE & DEMO", color: "#000000", alignment: TextAnchor.MiddleLeft, fontSize: 12)]
-        [StyledBox("(c) LanroBex", style: null, backgroundColor: "#CCCCCC", scrollbar: false, suffixIcon: false, textColor: "#000000", alignment: TextAnchor.MiddleLeft, logoHeight: 36, logoBottomMargin: 0, fontSize: 10)]
+        [Separator("⚓💪TEAM SAMPLE & DEMO", textColor: "#000000", alignment: TextAnchor.MiddleLeft, fontSize: 12)]
+        [StyledBox("(c) LanroBex", iconName: null, backgroundColor: "#CCCCCC", isFooter: false, showProperty: false, textColor: "#000000", alignment: TextAnchor.MiddleLeft, height: 36, iconSize: 0, fontSize: 10)]
         [HideInInspector]
         public string teamDummy1;
         

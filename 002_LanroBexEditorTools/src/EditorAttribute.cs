@@ -49,7 +49,7 @@ namespace LanroBex.EditorTools {
     /// <summary>
     /// Attribut pour créer un bouton dans l'Inspector qui appelle une méthode
     /// </summary>
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
     public class ButtonAttribute : PropertyAttribute {
         public string Label;
         public string MethodName;

@@ -24,7 +24,7 @@ namespace LanroBex.GameTools
         // ------------------------------------------------------------
         // 🎨 INSPECTOR BANNER & SEPARATORS
         // ------------------------------------------------------------
-        [StyledBox("🔊 Day-Night Audio (Geo)", "logo", "#008B8B", foldout: false, foldoutOpen: false, textColor: "#FFFFFF", alignment: TextAnchor.MiddleCenter, height: 32f, iconSize: 26f, fontSize: 14)]
+        [StyledBox("🔊 Day-Night Audio (Geo)", "logo", "#008B8B", isFooter: false, showProperty: false, textColor: "#FFFFFF", alignment: TextAnchor.MiddleCenter, height: 32f, iconSize: 26f, fontSize: 14)]
         public string _header;
 
             [Tooltip("Write simple logs when binding to a GeoSunCyclePro and on state changes.")]
@@ -101,7 +101,7 @@ namespace LanroBex.GameTools
             public bool autoFindOnEnable = true;
 
         [Separator("TEAM NOVA & ORION", "#000000", alignment: TextAnchor.MiddleLeft)]
-        [StyledBox("(c) LanroBex", null, "#CCCCCC", foldout: false, foldoutOpen: false, textColor: "#000000", alignment: TextAnchor.MiddleLeft, height: 36f, iconSize: 0f, fontSize: 10)]
+        [StyledBox("(c) LanroBex", null, "#CCCCCC", isFooter: false, showProperty: false, textColor: "#000000", alignment: TextAnchor.MiddleLeft, height: 36f, iconSize: 0f, fontSize: 10)]
         [HideInInspector] public string teamDummy1;
 
         // ------------------------------------------------------------

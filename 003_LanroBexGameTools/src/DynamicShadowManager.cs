@@ -12,7 +12,7 @@ namespace LanroBex.GameTools
     public class DynamicShadowManager : MonoBehaviour
     {
         // BANNER "LOGO"
-        [StyledBox("🕹️ Dynamic Shadow Manager System", "logo", "#008B8B", foldout: false, foldoutOpen: false, textColor: "#FFFFFF", alignment: TextAnchor.MiddleCenter, height: 36f, iconSize: 32f, fontSize: 16)]
+        [StyledBox("🕹️ Dynamic Shadow Manager System", "logo", "#008B8B", isFooter: false, showProperty: false, textColor: "#FFFFFF", alignment: TextAnchor.MiddleCenter, height: 36f, iconSize: 32f, fontSize: 16)]
         public string headerDummy;
 
         [Separator("⌨️ Dynamic Shadow Manager Settings")]
@@ -28,7 +28,7 @@ namespace LanroBex.GameTools
         public Camera mainCamera;
 
         [Separator("⚓💪TEAM NOVA & ORION")]
-        [StyledBox("(c) LanroBex", null, "#CCCCCC", foldout: false, foldoutOpen: false, textColor: "#000000", alignment: TextAnchor.MiddleLeft, height: 36f, iconSize: 0f, fontSize: 10)]
+        [StyledBox("(c) LanroBex", null, "#CCCCCC", isFooter: false, showProperty: false, textColor: "#000000", alignment: TextAnchor.MiddleLeft, height: 36f, iconSize: 0f, fontSize: 10)]
         [HideInInspector] public string teamDummy1;
 
         private Light[] sceneLights;

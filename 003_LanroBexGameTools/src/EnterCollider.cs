@@ -11,12 +11,12 @@ namespace LanroBex.GameTools
     public class EnterCollider : MonoBehaviour
     {
         // BANNER "LOGO"
-        [StyledBox("🎯 Enter Collider Trigger System", "logo", "#008B8B", foldout: false, foldoutOpen: false, textColor: "#FFFFFF", alignment: TextAnchor.MiddleCenter, height: 36f, iconSize: 32f, fontSize: 16)]
+        [StyledBox("🎯 Enter Collider Trigger System", "logo", "#008B8B", isFooter: false, showProperty: false, textColor: "#FFFFFF", alignment: TextAnchor.MiddleCenter, height: 36f, iconSize: 32f, fontSize: 16)]
         public string headerDummy;
 
         [Separator("🏷️ Tag Filtering")]
         [Tooltip("Tag of the object that will trigger the event.")]
-        [TagSelector(includeUntagged: false)]
+        [TagSelector(useDefault: false)]
         public string tagObject;
 
         [Separator("🎬 Trigger Events")]
@@ -30,7 +30,7 @@ namespace LanroBex.GameTools
         public UnityEvent OnStay = new UnityEvent();
 
         [Separator("TEAM NOVA & ORION")]
-        [StyledBox("(c) LanroBex", null, "#CCCCCC", foldout: false, foldoutOpen: false, textColor: "#000000", alignment: TextAnchor.MiddleLeft, height: 36f, iconSize: 0f, fontSize: 10)]
+        [StyledBox("(c) LanroBex", null, "#CCCCCC", isFooter: false, showProperty: false, textColor: "#000000", alignment: TextAnchor.MiddleLeft, height: 36f, iconSize: 0f, fontSize: 10)]
         [HideInInspector] public string teamDummy1;
 
         private void OnTriggerEnter(Collider other)

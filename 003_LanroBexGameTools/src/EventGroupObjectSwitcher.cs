@@ -11,7 +11,7 @@ namespace LanroBex.GameTools
     public class EventGroupObjectSwitcher : MonoBehaviour
     {
         // BANNER "LOGO"
-        [StyledBox("🔁 Group Object Switcher", "logo", "#008B8B", foldout: false, foldoutOpen: false, textColor: "#FFFFFF", alignment: TextAnchor.MiddleCenter, height: 36f, iconSize: 32f, fontSize: 16)]
+        [StyledBox("🔁 Group Object Switcher", "logo", "#008B8B", isFooter: false, showProperty: false, textColor: "#FFFFFF", alignment: TextAnchor.MiddleCenter, height: 36f, iconSize: 32f, fontSize: 16)]
         public string headerDummy;
 
         [Separator("🎯 Object Groups")]
@@ -39,7 +39,7 @@ namespace LanroBex.GameTools
         public bool debugLog = false;
 
         [Separator("TEAM NOVA & ORION")]
-        [StyledBox("(c) LanroBex", null, "#CCCCCC", foldout: false, foldoutOpen: false, textColor: "#000000", alignment: TextAnchor.MiddleLeft, height: 36f, iconSize: 0f, fontSize: 10)]
+        [StyledBox("(c) LanroBex", null, "#CCCCCC", isFooter: false, showProperty: false, textColor: "#000000", alignment: TextAnchor.MiddleLeft, height: 36f, iconSize: 0f, fontSize: 10)]
         [HideInInspector] public string teamDummy1;
 
         // 🔁 Switch the groups

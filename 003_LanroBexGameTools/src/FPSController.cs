@@ -13,7 +13,7 @@ namespace LanroBex.GameTools
     public class FPSController : MonoBehaviour
     {
         #region Styled Header
-        [StyledBox("🕹️ FPS Controller System", "logo", "#008B8B", textColor: "#FFFFFF", alignment: TextAnchor.MiddleCenter, minHeight: 36, width: 32, padding: 16)]
+        [StyledBox("🕹️ FPS Controller System", "logo", "#008B8B", textColor: "#FFFFFF", alignment: TextAnchor.MiddleCenter, height: 36, iconSize: 32, fontSize: 16)]
         public string headerDummy;
         #endregion
 
@@ -352,7 +352,7 @@ namespace LanroBex.GameTools
 
         #region Footer
         [Separator("TEAM ALPHA & OMEGA")]
-        [StyledBox("(c) LanroBex", null, "#CCCCCC", textColor: "#000000", minHeight: 36, padding: 10)]
+        [StyledBox("(c) LanroBex", null, "#CCCCCC", textColor: "#000000", height: 36, fontSize: 10)]
         [HideInInspector]
         public string teamDummy1;
         #endregion

@@ -10,10 +10,10 @@ namespace LanroBex.GameTools
     [AddComponentMenu("LanroBex/Game Tools/Environment/🌍 Geo Sun Cycle Pro")]
     public class GeoSunCyclePro : MonoBehaviour
     {
-        [StyledBox("☀️ Geo Sun Cycle Pro", titleColor = "#008B8B", iconName = "logo", textColor = "#FFFFFF", centered = true, iconWidth = 36, elementHeight = 32, spaceAfter = 16)]
+        [StyledBox("☀️ Geo Sun Cycle Pro", backgroundColor: "#008B8B", iconName: "logo", textColor: "#FFFFFF", alignment: TextAnchor.MiddleCenter, height: 36, iconSize: 32, fontSize: 16)]
         public string headerDummy;
 
-        [Separator("📦 Presets (ScriptableObject)", startColor = "#1F2937")]
+        [Separator("📦 Presets (ScriptableObject)", textColor: "#1F2937")]
         [Tooltip("Optional ScriptableObject preset to Load/Save from.")]
         public GeoSunPreset presetAsset;
 
@@ -67,7 +67,7 @@ namespace LanroBex.GameTools
         [Tooltip("Daylight Saving Time toggle. If ON, adds +60 minutes to the UTC offset. UI-only clocks can add DST separately.")]
         public bool daylightSavingTime = true;
 
-        [Separator("🎛️ References", startColor = "#FFA500")]
+        [Separator("🎛️ References", textColor: "#FFA500")]
         [Tooltip("Directional Light acting as the Sun. Rotation will be driven by geographic sun position.")]
         public Light sunLight;
 
@@ -114,7 +114,7 @@ namespace LanroBex.GameTools
         [Tooltip("Extra yaw offset applied to the skybox.")]
         public float skyboxYawOffset = 0f;
 
-        [Separator("🔔 Day/Night Events", startColor = "#6AC66A")]
+        [Separator("🔔 Day/Night Events", textColor: "#6AC66A")]
         [Range(0f, 1f)]
         [Tooltip("Elevation threshold that defines 'day'. Day when elevation01 >= threshold; night otherwise.")]
         public float daylightElevationThreshold = 0.5f;
@@ -161,8 +161,8 @@ namespace LanroBex.GameTools
         public UnityEvent<string> onFormattedTime;
         #endregion
 
-        [Separator("⚓💪TEAM ORION & VEGA", startColor = "#000000")]
-        [StyledBox("(c) LanroBex", textColor = "#000000", titleColor = "#CCCCCC", iconWidth = 36, spaceAfter = 10)]
+        [Separator("⚓💪TEAM ORION & VEGA", textColor: "#000000")]
+        [StyledBox("(c) LanroBex", textColor: "#000000", backgroundColor: "#CCCCCC", height: 36, fontSize: 10)]
         [HideInInspector] public string teamDummy1;
 
 

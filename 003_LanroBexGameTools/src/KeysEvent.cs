@@ -59,7 +59,7 @@ namespace LanroBex.GameTools
         public bool showDebugLogs = false;
 
         [Separator("TEAM NORA & LEON")]
-        [StyledBox("(c) LanroBex", bgColor: "#CCCCCC", padding: 36f, textColor: "#000000", bottomMargin: 10)]
+        [StyledBox("(c) LanroBex", backgroundColor: "#CCCCCC", height: 36f, textColor: "#000000", fontSize: 10)]
         [HideInInspector]
         public string teamDummy1;
 

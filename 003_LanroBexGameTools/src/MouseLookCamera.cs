@@ -71,10 +71,10 @@ namespace LanroBex.GameTools
         [Separator("TEAM NORA & LEON")]
         [StyledBox(
             "(c) LanroBex",
-            bgColor: "#CCCCCC",
-            padding: 36f,
+            backgroundColor: "#CCCCCC",
+            height: 36f,
             textColor: "#000000",
-            bottomMargin: 10
+            fontSize: 10
         )]
         [HideInInspector]
         public string teamDummy1;

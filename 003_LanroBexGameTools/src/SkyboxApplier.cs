@@ -12,11 +12,11 @@ namespace LanroBex.GameTools
         #region Inspector
 
         [StyledBox(text: "🌅 Skybox Applier System", iconName: "logo", backgroundColor: "#008B8B",
-            borderGradient: false, centered: false, textColor: "#FFFFFF",
-            alignment: TextAnchor.MiddleCenter, height: 36f, verticalPadding: 32f, padding: 16)]
+            isFooter: false, showProperty: false, textColor: "#FFFFFF",
+            alignment: TextAnchor.MiddleCenter, height: 36f, iconSize: 32f, fontSize: 16)]
         public string headerDummy;
 
-        [Separator(text: "⌨️ 🌅 Skybox Setting")]
+        [Separator(title: "⌨️ 🌅 Skybox Setting")]
         [Tooltip("Assign your Skybox/Panoramic material here.")]
         public Material skyboxMaterial;
 
@@ -26,7 +26,7 @@ namespace LanroBex.GameTools
         [Tooltip("Optional Y rotation in degrees for skyboxes that support rotation.")]
         [Range(0, 360)] public float rotationY = 0f;
 
-        [Separator(text: "🎞️ Rotation Animation (optional)")]
+        [Separator(title: "🎞️ Rotation Animation (optional)")]
         [Tooltip("Enable continuous yaw animation at runtime (useful for demo scenes).")]
         public bool animateRotation = false;
 
@@ -34,7 +34,7 @@ namespace LanroBex.GameTools
         [Tooltip("Degrees per second for automatic yaw animation (if enabled).")]
         [Min(0f)] public float rotationSpeed = 5f;
 
-        [Separator(text: "⚙️ Apply & Update")]
+        [Separator(title: "⚙️ Apply & Update")]
         [Tooltip("When to apply the skybox settings to RenderSettings.")]
         public ApplyMode applyWhen = ApplyMode.OnAwake;
 
@@ -45,10 +45,10 @@ namespace LanroBex.GameTools
         [Tooltip("Extra yaw offset added when matching the Sun (in degrees).")]
         public float sunYawOffset = 0f;
 
-        [Separator(text: "⚓💪TEAM ALEX & SAM")]
+        [Separator(title: "⚓💪TEAM ALEX & SAM")]
         [StyledBox(text: "(c) LanroBex", iconName: null, backgroundColor: "#CCCCCC",
-            borderGradient: false, centered: false, textColor: "#000000",
-            alignment: TextAnchor.MiddleLeft, height: 36f, verticalPadding: 0f, padding: 10)]
+            isFooter: false, showProperty: false, textColor: "#000000",
+            alignment: TextAnchor.MiddleLeft, height: 36f, iconSize: 0f, fontSize: 10)]
         [HideInInspector] public string teamDummy1;
 
         #endregion

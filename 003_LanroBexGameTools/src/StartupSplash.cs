@@ -12,8 +12,8 @@ namespace LanroBex.GameTools
         #region Inspector
 
         [StyledBox(text: "🎬 Startup Splash Screen", iconName: "logo", backgroundColor: "#008B8B",
-            borderGradient: false, centered: false, textColor: "#FFFFFF",
-            alignment: TextAnchor.MiddleCenter, height: 36f, verticalPadding: 32f, padding: 16)]
+            isFooter: false, showProperty: false, textColor: "#FFFFFF",
+            alignment: TextAnchor.MiddleCenter, height: 36f, iconSize: 32f, fontSize: 16)]
         public string headerDummy;
 
         [Tooltip("UI Text (TextMeshProUGUI) to update.")]
@@ -22,22 +22,22 @@ namespace LanroBex.GameTools
         [Tooltip("CanvasGroup attached to the text element.")]
         public CanvasGroup textGroup;
 
-        [Separator(text: "🖼️ Logo Splash (Optional)")]
+        [Separator(title: "🖼️ Logo Splash (Optional)")]
         [Tooltip("Logo CanvasGroup to fade in/out.")]
         public CanvasGroup logoGroup;
 
         [Tooltip("Enable fade effect for logo.")]
         public bool fadeLogo;
 
-        [Separator(text: "🎵 Intro Music")]
+        [Separator(title: "🎵 Intro Music")]
         [Tooltip("AudioSource for intro music.")]
         public AudioSource introMusic;
 
-        [Separator(text: "📝 Intro Texts Sequence")]
+        [Separator(title: "📝 Intro Texts Sequence")]
         [Tooltip("List of messages to display with fade effect.")]
         public List<IntroText> introSequence = new();
 
-        [Separator(text: "🌫️ Fade Settings")]
+        [Separator(title: "🌫️ Fade Settings")]
         [Tooltip("Duration of fade in/out transitions for text and logo.")]
         public float fadeDuration = 1f;
 
@@ -52,7 +52,7 @@ namespace LanroBex.GameTools
         [Tooltip("Stop the music entirely after fade out.")]
         public bool stopMusicAfterFade = true;
 
-        [Separator(text: "🚪 Exit Mode")]
+        [Separator(title: "🚪 Exit Mode")]
         [Tooltip("Load a scene automatically after splash sequence.")]
         public bool useSceneLoading = false;
 
@@ -63,10 +63,10 @@ namespace LanroBex.GameTools
         [Tooltip("Object to enable at the end of the splash (if no scene).")]
         public GameObject objectToEnableAfterSplash;
 
-        [Separator(text: "TEAM ALEX & SAM")]
+        [Separator(title: "TEAM ALEX & SAM")]
         [StyledBox(text: "(c) LanroBex", iconName: null, backgroundColor: "#CCCCCC",
-            borderGradient: false, centered: false, textColor: "#000000",
-            alignment: TextAnchor.MiddleLeft, height: 36f, verticalPadding: 0f, padding: 10)]
+            isFooter: false, showProperty: false, textColor: "#000000",
+            alignment: TextAnchor.MiddleLeft, height: 36f, iconSize: 0f, fontSize: 10)]
         [HideInInspector] public string teamDummy1;
 
         #endregion

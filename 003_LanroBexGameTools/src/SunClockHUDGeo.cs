@@ -12,11 +12,11 @@ namespace LanroBex.GameTools
         #region Inspector
 
         [StyledBox(text: "🕒 Sun Clock HUD (Geo)", iconName: "logo", backgroundColor: "#008B8B",
-            borderGradient: false, centered: false, textColor: "#FFFFFF",
-            alignment: TextAnchor.MiddleCenter, height: 36f, verticalPadding: 28f, padding: 14)]
+            isFooter: false, showProperty: false, textColor: "#FFFFFF",
+            alignment: TextAnchor.MiddleCenter, height: 36f, iconSize: 28f, fontSize: 14)]
         public string headerDummy;
 
-        [Separator(text: "🖼️ Anchor")]
+        [Separator(title: "🖼️ Anchor")]
         [Tooltip("Choose screen corner (auto anchor & pivot), same as the minimap.")]
         public MinimapAnchor anchor;
 
@@ -45,7 +45,7 @@ namespace LanroBex.GameTools
         [Tooltip("Try to auto-find the cycle and a TextMeshProUGUI/Image in scene if missing.")]
         public bool autoFindOnEnable = true;
 
-        [Separator(text: "⏱️ Display Settings")]
+        [Separator(title: "⏱️ Display Settings")]
         [Tooltip("Choose what the HUD displays: visible time from cycle or raw slider hour.")]
         public DisplayMode displayMode = DisplayMode.VisibleFromCycle;
 
@@ -61,7 +61,7 @@ namespace LanroBex.GameTools
         [Tooltip("Update every frame as a safe fallback if events aren’t wired yet.")]
         public bool continuousUpdateFallback = false;
 
-        [Separator(text: "🌗 Day/Night Icon")]
+        [Separator(title: "🌗 Day/Night Icon")]
         [Tooltip("Sprite shown during DAY.")]
         public Sprite dayIcon;
 
@@ -87,10 +87,10 @@ namespace LanroBex.GameTools
         public bool invertIconVisual = false;
 
 
-        [Separator(text: "⚓💪TEAM ALEX & SAM")]
+        [Separator(title: "⚓💪TEAM ALEX & SAM")]
         [StyledBox(text: "(c) LanroBex", iconName: null, backgroundColor: "#CCCCCC",
-            borderGradient: false, centered: false, textColor: "#000000",
-            alignment: TextAnchor.MiddleLeft, height: 36f, verticalPadding: 0f, padding: 10)]
+            isFooter: false, showProperty: false, textColor: "#000000",
+            alignment: TextAnchor.MiddleLeft, height: 36f, iconSize: 0f, fontSize: 10)]
         [HideInInspector] public string teamDummy1;
 
         #endregion

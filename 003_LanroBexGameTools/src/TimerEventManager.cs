@@ -9,22 +9,22 @@ namespace LanroBex.GameTools
     public class TimerEventManager : MonoBehaviour
     {
         [StyledBox(text: "⏳ Timer Event Manager", iconName: "logo", backgroundColor: "#008B8B",
-            borderGradient: false, centered: false, textColor: "#FFFFFF",
-            alignment: TextAnchor.MiddleCenter, height: 36f, verticalPadding: 32f, padding: 16)]
+            isFooter: false, showProperty: false, textColor: "#FFFFFF",
+            alignment: TextAnchor.MiddleCenter, height: 36f, iconSize: 32f, fontSize: 16)]
         public string headerDummy;
 
-        [Separator(text: "🧨 Timed Events List")]
+        [Separator(title: "🧨 Timed Events List")]
         [Tooltip("List of events with their respective delay.")]
         public List<TimedEvent> timedEvents = new();
 
-        [Separator(text: "🐞 Debug Options")]
+        [Separator(title: "🐞 Debug Options")]
         [Tooltip("Log events triggered in console.")]
         public bool debugLog;
 
-        [Separator(text: "TEAM ALEX & SAM")]
+        [Separator(title: "TEAM ALEX & SAM")]
         [StyledBox(text: "(c) LanroBex", iconName: null, backgroundColor: "#CCCCCC",
-            borderGradient: false, centered: false, textColor: "#000000",
-            alignment: TextAnchor.MiddleLeft, height: 36f, verticalPadding: 0f, padding: 10)]
+            isFooter: false, showProperty: false, textColor: "#000000",
+            alignment: TextAnchor.MiddleLeft, height: 36f, iconSize: 0f, fontSize: 10)]
         [HideInInspector] public string teamDummy1;
 
         private void Start()

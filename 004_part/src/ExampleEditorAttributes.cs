@@ -28,7 +28,7 @@ public class ExampleEditorAttributes : MonoBehaviour
     /// <summary>
     /// Named arguments let the other StyledBox parameters keep their values; only these are set.
     /// </summary>
-    [StyledBox("⚓ Merci pour le test !", color: "#CCCCCC", italic: true, bold: false, height: 20, padTop: 20)]
+    [StyledBox("⚓ Merci pour le test !", backgroundColor: "#CCCCCC", isFooter: true, showProperty: false, height: 20, iconSize: 20)]
     public string footerDummy;
 
     [InfoBox("Ce champ est une couleur avec aperçu."), ColorPreview(30)]
