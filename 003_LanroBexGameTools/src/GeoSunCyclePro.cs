@@ -595,7 +595,7 @@ namespace LanroBex.GameTools
             var azCos = (System.Math.Sin(latRad) * System.Math.Sin(alt) - System.Math.Sin(decl)) /
                         (System.Math.Cos(latRad) * System.Math.Cos(alt));
             azCos = System.Math.Max(-1.0, System.Math.Min(1.0, azCos));
-            var azFromNorth = System.Math.Acos(azCos);
+            var azFromNorth = System.Math.PI - System.Math.Acos(azCos);
             if (System.Math.Sin(hourAngle) > 0) azFromNorth = (2.0 * System.Math.PI) - azFromNorth;
 
             elevDeg = rad2Deg * (float)alt;

@@ -1,0 +1,269 @@
+// Stand-in for Unity's rendering types: Camera, Light, RenderSettings, DynamicGI, Shader, Material,
+// MaterialPropertyBlock, Mesh, MeshFilter, Renderer, textures and sprites, and the render pipeline
+// hooks of UnityEngine.Rendering. Nothing is drawn: values are kept as Unity keeps them, and the host
+// "renders" each frame by raising the camera callbacks (see Host.Render.cs).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine.Rendering;
+using UnityStandIn;
+
+namespace UnityEngine
+{
+    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+    public enum LightType { Spot, Directional, Point, Area, Rectangle = 3, Disc }
+    public enum LightShadows { None, Hard, Soft }
+    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+
+    public sealed class Camera : Behaviour
+    {
+        public delegate void CameraCallback(Camera cam);
+        public static CameraCallback onPreCull, onPostRender;
+
+        /// <summary>The first enabled camera tagged MainCamera on an active object, or null.</summary>
+        public static Camera main => Host.FindAll(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
+
+        public float depth { get; set; }
+        public bool orthographic { get; set; }
+        public float orthographicSize { get; set; } = 5f;
+        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
+        public int cullingMask { get; set; } = -1;
+        public bool allowHDR { get; set; } = true;
+        public bool allowMSAA { get; set; } = true;
+        public DepthTextureMode depthTextureMode { get; set; }
+        public RenderTexture targetTexture { get; set; }
+    }
+
+    public sealed class Light : Behaviour
+    {
+        public LightType type { get; set; } = LightType.Point;
+        public float intensity { get; set; } = 1f;
+        public Color color { get; set; } = Color.white;
+        public LightShadows shadows { get; set; }
+        public int shadowCustomResolution { get; set; } = -1;
+    }
+
+    public static class RenderSettings
+    {
+        public static bool fog { get; set; }
+        public static FogMode fogMode { get; set; }
+        public static Color fogColor { get; set; }
+        public static float fogDensity { get; set; }
+        public static float fogStartDistance { get; set; }
+        public static float fogEndDistance { get; set; }
+        public static AmbientMode ambientMode { get; set; }
+        public static float ambientIntensity { get; set; }
+        public static float reflectionIntensity { get; set; }
+        public static Material skybox { get; set; }
+        public static Light sun { get; set; }
+
+        // The settings of a new scene.
+        internal static void Reset()
+        {
+            fog = false; fogMode = FogMode.ExponentialSquared; fogColor = new Color(0.5f, 0.5f, 0.5f, 1f);
+            fogDensity = 0.01f; fogStartDistance = 0f; fogEndDistance = 300f;
+            ambientMode = AmbientMode.Skybox; ambientIntensity = 1f; reflectionIntensity = 1f;
+            skybox = null; sun = null;
+        }
+    }
+
+    public static class DynamicGI
+    {
+        /// <summary>Counted by the host (Host.EnvironmentUpdates): there is no lighting to recompute.</summary>
+        public static void UpdateEnvironment() => Host.EnvironmentUpdates++;
+    }
+
+    public sealed class Shader : Object
+    {
+        internal readonly HashSet<string> m_Properties;
+        internal Shader(string name, IEnumerable<string> properties) { this.name = name; m_Properties = new HashSet<string>(properties); }
+
+        static Dictionary<string, Shader> s_Shipped;
+        internal static readonly Dictionary<string, Shader> s_Registered = new Dictionary<string, Shader>();
+
+        /// <summary>The shader of that name: one the host registered, or one shipped as a .shader file in the project.</summary>
+        public static Shader Find(string name)
+            => name != null && (s_Registered.TryGetValue(name, out var s) || Shipped().TryGetValue(name, out s)) ? s : null;
+
+        // The .shader files under the folder that holds the solution, by the name each declares,
+        // with the properties of its Properties block.
+        static Dictionary<string, Shader> Shipped()
+        {
+            if (s_Shipped != null) return s_Shipped;
+            s_Shipped = new Dictionary<string, Shader>();
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "LanroBex.sln"))) dir = dir.Parent;
+            if (dir == null) return s_Shipped;
+            foreach (var file in Directory.EnumerateFiles(dir.FullName, "*.shader", SearchOption.AllDirectories))
+            {
+                var text = File.ReadAllText(file);
+                var name = Regex.Match(text, "^\\s*Shader\\s+\"([^\"]+)\"", RegexOptions.Multiline);
+                if (!name.Success) continue;
+                var block = Regex.Match(text, @"Properties\s*\{(.*?)\n\s*\}", RegexOptions.Singleline);
+                var props = Regex.Matches(block.Groups[1].Value, @"^\s*(?:\[[^\]]*\]\s*)*(\w+)\s*\(", RegexOptions.Multiline).Select(m => m.Groups[1].Value);
+                s_Shipped[name.Groups[1].Value] = new Shader(name.Groups[1].Value, props);
+            }
+            return s_Shipped;
+        }
+    }
+
+    /// <summary>Named values kept by a material or a property block.</summary>
+    public abstract class PropertySheet
+    {
+        internal readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
+        T Get<T>(string name) => m_Values.TryGetValue(name, out var v) && v is T t ? t : default;
+        public void SetFloat(string name, float value) => m_Values[name] = value;
+        public void SetColor(string name, Color value) => m_Values[name] = value;
+        public void SetVector(string name, Vector4 value) => m_Values[name] = value;
+        public void SetTexture(string name, Texture value) => m_Values[name] = value;
+        public float GetFloat(string name) => Get<float>(name);
+        public Color GetColor(string name) => Get<Color>(name);
+        public Vector4 GetVector(string name) => Get<Vector4>(name);
+        public Texture GetTexture(string name) => Get<Texture>(name);
+    }
+
+    public sealed class MaterialPropertyBlock : PropertySheet
+    {
+        public bool isEmpty => m_Values.Count == 0;
+        public void Clear() => m_Values.Clear();
+    }
+
+    public class Material : Object
+    {
+        readonly MaterialPropertyBlock m_Sheet = new MaterialPropertyBlock();
+        public Shader shader { get; set; }
+        public Material(Shader shader)
+        {
+            if (shader is null) throw new ArgumentNullException(nameof(shader));
+            this.shader = shader;
+        }
+        public Material(Material source) : this(source.shader) { name = source.name; foreach (var kv in source.m_Sheet.m_Values) m_Sheet.m_Values[kv.Key] = kv.Value; }
+
+        /// <summary>Whether the material's shader declares the property.</summary>
+        public bool HasProperty(string name) => shader != null && shader.m_Properties.Contains(name);
+        public void SetFloat(string name, float value) => m_Sheet.SetFloat(name, value);
+        public float GetFloat(string name) => m_Sheet.GetFloat(name);
+        public void SetColor(string name, Color value) => m_Sheet.SetColor(name, value);
+        public Color GetColor(string name) => m_Sheet.GetColor(name);
+        public void SetTexture(string name, Texture value) => m_Sheet.SetTexture(name, value);
+        public Texture GetTexture(string name) => m_Sheet.GetTexture(name);
+    }
+
+    [Serializable]
+    public struct Bounds
+    {
+        public Vector3 center, extents;
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
+        public Vector3 size => extents * 2f;
+        public Vector3 min => center - extents;
+        public Vector3 max => center + extents;
+    }
+
+    public sealed class Mesh : Object
+    {
+        Vector3[] m_Vertices = new Vector3[0], m_Normals = new Vector3[0];
+        int[] m_Triangles = new int[0];
+
+        public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])value.Clone(); }
+        public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = (Vector3[])value.Clone(); }
+        public int vertexCount => m_Vertices.Length;
+        public int[] triangles
+        {
+            get => (int[])m_Triangles.Clone();
+            set
+            {
+                if (value.Length % 3 != 0) { Debug.LogError("Failed setting triangles. The number of supplied triangle indices must be a multiple of 3."); return; }
+                if (value.Any(i => i < 0 || i >= m_Vertices.Length)) { Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices."); return; }
+                m_Triangles = (int[])value.Clone();
+            }
+        }
+        public Bounds bounds { get; set; }
+
+        public void RecalculateBounds()
+        {
+            if (m_Vertices.Length == 0) { bounds = default; return; }
+            Vector3 lo = m_Vertices[0], hi = m_Vertices[0];
+            foreach (var v in m_Vertices)
+            {
+                lo = new Vector3(Mathf.Min(lo.x, v.x), Mathf.Min(lo.y, v.y), Mathf.Min(lo.z, v.z));
+                hi = new Vector3(Mathf.Max(hi.x, v.x), Mathf.Max(hi.y, v.y), Mathf.Max(hi.z, v.z));
+            }
+            bounds = new Bounds((lo + hi) * 0.5f, hi - lo);
+        }
+    }
+
+    public sealed class MeshFilter : Component
+    {
+        public Mesh sharedMesh { get; set; }
+    }
+
+    public class Renderer : Component
+    {
+        readonly MaterialPropertyBlock m_Block = new MaterialPropertyBlock();
+        public Material sharedMaterial { get; set; }
+
+        /// <summary>Copies the renderer's per-renderer values into the block (its old values are cleared).</summary>
+        public void GetPropertyBlock(MaterialPropertyBlock properties)
+        {
+            properties.Clear();
+            foreach (var kv in m_Block.m_Values) properties.m_Values[kv.Key] = kv.Value;
+        }
+        /// <summary>Replaces the renderer's per-renderer values with the block's; null clears them.</summary>
+        public void SetPropertyBlock(MaterialPropertyBlock properties)
+        {
+            m_Block.Clear();
+            if (properties != null) foreach (var kv in properties.m_Values) m_Block.m_Values[kv.Key] = kv.Value;
+        }
+    }
+    public sealed class MeshRenderer : Renderer { }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+    }
+    public sealed class Texture2D : Texture
+    {
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        static Texture2D s_White;
+        public static Texture2D whiteTexture => s_White ??= new Texture2D(4, 4) { name = "UnityWhite" };
+    }
+    public sealed class RenderTexture : Texture
+    {
+        public bool useMipMap { get; set; }
+        public bool autoGenerateMips { get; set; } = true;
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+    }
+    public sealed class Sprite : Object
+    {
+        /// <summary>The 9-slice borders: left, bottom, right, top.</summary>
+        public Vector4 border { get; internal set; }
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
+
+    public abstract class RenderPipelineAsset : ScriptableObject { }
+
+    public static class GraphicsSettings
+    {
+        public static RenderPipelineAsset defaultRenderPipeline { get; set; }
+        /// <summary>The pipeline in use (no quality-level override in the stand-in).</summary>
+        public static RenderPipelineAsset currentRenderPipeline => defaultRenderPipeline;
+    }
+
+    public struct ScriptableRenderContext { }
+
+    public static class RenderPipelineManager
+    {
+        public static event Action<ScriptableRenderContext, Camera> beginCameraRendering, endCameraRendering;
+        internal static void Render(Camera cam, bool begin) => (begin ? beginCameraRendering : endCameraRendering)?.Invoke(default, cam);
+        internal static void Reset() { beginCameraRendering = null; endCameraRendering = null; }
+    }
+}
