@@ -164,11 +164,35 @@ namespace UnityStandIn
                 foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
                     if (req != null && go.GetComponent(req) == null) AddComponent(go, req);
             var c = (Component)Activator.CreateInstance(type, true);
+            InitSerialized(c, 0);
             c.m_GameObject = go;
             go.m_Components.Add(c);
             if (!Application.isPlaying) Send(c, "Reset");
             Refresh(c);
             return c;
+        }
+
+        /// <summary>As Unity's serializer leaves a new object: no null string, array, list or serializable class in its serialized fields.</summary>
+        internal static void InitSerialized(object o, int depth)
+        {
+            if (depth > 7) return;
+            for (var t = o.GetType(); t != null && t.Assembly != s_StandIn && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly) continue;
+                    var ft = f.FieldType;
+                    var v = f.GetValue(o);
+                    if (v == null)
+                    {
+                        if (ft == typeof(string)) v = "";
+                        else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                        else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                        else if (!ft.IsAbstract && ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null) v = Activator.CreateInstance(ft, true);
+                        else continue;
+                        f.SetValue(o, v);
+                    }
+                    if (!ft.IsValueType && ft.IsDefined(typeof(SerializableAttribute), false) && v is not Object) InitSerialized(v, depth + 1);
+                }
         }
 
         // ---- Lifecycle --------------------------------------------------------------------------

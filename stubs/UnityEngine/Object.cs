@@ -145,6 +145,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Host.InitSerialized(so, 0);
             Host.Send(so, "Awake");
             Host.Send(so, "OnEnable");
             return so;
