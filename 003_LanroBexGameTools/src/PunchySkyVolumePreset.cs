@@ -221,7 +221,9 @@ namespace LanroBex.GameTools
             if (addMethod == null) return;
 
             var gm = addMethod.MakeGenericMethod(urpType);
-            var comp = gm.Invoke(profile, new object[] { true });
+            // Add throws for a type the profile already holds, so an existing one is reused.
+            var comp = (profileType.GetField("components")?.GetValue(profile) as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(urpType.IsInstanceOfType)
+                ?? gm.Invoke(profile, new object[] { true });
             if (comp == null) return;
 
             comp.GetType().GetProperty("active")?.SetValue(comp, true);

@@ -10,6 +10,8 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
+[assembly: InternalsVisibleTo("UnityEditor")]   // as Unity's engine opens its internals to the editor (tag list)
+
 namespace UnityStandIn
 {
     public static partial class Host
@@ -62,11 +64,22 @@ namespace UnityStandIn
             {
                 if (c.m_EnableCalled) Send(c, "OnDisable");
                 c.m_Awoken = c.m_EnableCalled = c.m_Started = c.m_StartPending = false;
+                if (c is MonoBehaviour && !IsEngine(c.GetType())) ReloadState(c);
             }
             s_Coroutines.Clear();
             Application.isPlaying = true;
             Time.ResetClock();
             foreach (var go in Roots()) RefreshTree(go);
+        }
+
+        /// <summary>As the scene reload on entering play mode: what is not serialized starts from its defaults.</summary>
+        static void ReloadState(Component c)
+        {
+            var fresh = Activator.CreateInstance(c.GetType(), true);
+            for (var t = c.GetType(); !IsEngine(t); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(NonSerializedAttribute)))
+                        f.SetValue(c, f.GetValue(fresh));
         }
 
         /// <summary>Leaves play mode: OnDisable and OnDestroy, then the edit-mode components wake again.</summary>
@@ -105,11 +118,11 @@ namespace UnityStandIn
         /// <summary>The editor's notice that a value changed in the inspector.</summary>
         public static void Validate(Object target) => Send(target, "OnValidate");
 
-        /// <summary>The scene view's gizmo pass: OnDrawGizmos for all, OnDrawGizmosSelected under the selection.</summary>
+        /// <summary>The scene view's gizmo pass, disabled scripts included: OnDrawGizmos for all, OnDrawGizmosSelected under the selection.</summary>
         public static void DrawGizmos(GameObject selected = null)
         {
             Gizmos.Clear();
-            foreach (var c in Ordered().Where(c => c is MonoBehaviour b && b.isActiveAndEnabled))
+            foreach (var c in Ordered().Where(c => c is MonoBehaviour && c.gameObject.activeInHierarchy))
             {
                 Gizmos.matrix = Matrix4x4.identity; Gizmos.color = Color.white;
                 Send(c, "OnDrawGizmos");
@@ -176,7 +189,7 @@ namespace UnityStandIn
         internal static void InitSerialized(object o, int depth)
         {
             if (depth > 7) return;
-            for (var t = o.GetType(); t != null && t.Assembly != s_StandIn && t != typeof(object); t = t.BaseType)
+            for (var t = o.GetType(); t != null && !IsEngine(t) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly) continue;
@@ -347,14 +360,15 @@ namespace UnityStandIn
             }
             return go;
         }
-        static readonly Assembly s_StandIn = typeof(Host).Assembly;
+        // The engine's own types (this stand-in, the editor's and the pipelines') keep all their state.
+        static bool IsEngine(Type t) => t.Assembly.GetName().Name.StartsWith("Unity");
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
             for (var t = from.GetType(); t != null && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsDefined(typeof(NonSerializedAttribute)) || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    if (t.Assembly != s_StandIn && !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
+                    if (!IsEngine(t) && !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
                 }
         }

@@ -22,7 +22,6 @@ namespace UnityEngine.InputSystem
 
         public string name => m_Name;
         public bool enabled => m_Enabled;
-        public InputActionPhase phase => m_Enabled ? m_Phase : InputActionPhase.Disabled;
         /// <summary>True in the frame the action performed.</summary>
         public bool triggered => m_Enabled && m_PerformedFrame > 0 && m_PerformedFrame == Time.frameCount;
 
@@ -103,7 +102,6 @@ namespace UnityEngine.InputSystem
         public static Mouse current => s_Mouse;
         /// <summary>The mouse's movement this frame, in pixels.</summary>
         public Vector2Control delta { get; } = new Vector2Control(() => Input.frameDelta);
-        public Vector2Control position { get; } = new Vector2Control(() => Input.mousePosition);
     }
 }
 

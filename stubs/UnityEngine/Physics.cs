@@ -50,7 +50,6 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
         public Vector3 center { get; set; } = Vector3.zero;
         public bool isGrounded { get; private set; }
-        public Vector3 velocity { get; private set; }
 
         // The capsule stays upright whatever the rotation; its box is its world bounds.
         internal override (Matrix4x4, Vector3, Vector3) Box
@@ -85,7 +84,6 @@ namespace UnityEngine
                 if (bestTop > float.MinValue) { motion.y = bestTop - foot; isGrounded = true; }
             }
             transform.position = start + motion;
-            velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
             return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
         }
     }
@@ -97,14 +95,12 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public static class Physics
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)

@@ -111,46 +111,34 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Named values kept by a material or a property block.</summary>
-    public abstract class PropertySheet
+    /// <summary>Per-renderer shader values, also what a material keeps.</summary>
+    public sealed class MaterialPropertyBlock
     {
         internal readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
         T Get<T>(string name) => m_Values.TryGetValue(name, out var v) && v is T t ? t : default;
         public void SetFloat(string name, float value) => m_Values[name] = value;
         public void SetColor(string name, Color value) => m_Values[name] = value;
-        public void SetVector(string name, Vector4 value) => m_Values[name] = value;
         public void SetTexture(string name, Texture value) => m_Values[name] = value;
         public float GetFloat(string name) => Get<float>(name);
         public Color GetColor(string name) => Get<Color>(name);
-        public Vector4 GetVector(string name) => Get<Vector4>(name);
         public Texture GetTexture(string name) => Get<Texture>(name);
-    }
-
-    public sealed class MaterialPropertyBlock : PropertySheet
-    {
-        public bool isEmpty => m_Values.Count == 0;
         public void Clear() => m_Values.Clear();
     }
 
     public class Material : Object
     {
-        readonly MaterialPropertyBlock m_Sheet = new MaterialPropertyBlock();
+        readonly MaterialPropertyBlock m_Values = new MaterialPropertyBlock();
         public Shader shader { get; set; }
         public Material(Shader shader)
         {
             if (shader is null) throw new ArgumentNullException(nameof(shader));
             this.shader = shader;
         }
-        public Material(Material source) : this(source.shader) { name = source.name; foreach (var kv in source.m_Sheet.m_Values) m_Sheet.m_Values[kv.Key] = kv.Value; }
 
         /// <summary>Whether the material's shader declares the property.</summary>
         public bool HasProperty(string name) => shader != null && shader.m_Properties.Contains(name);
-        public void SetFloat(string name, float value) => m_Sheet.SetFloat(name, value);
-        public float GetFloat(string name) => m_Sheet.GetFloat(name);
-        public void SetColor(string name, Color value) => m_Sheet.SetColor(name, value);
-        public Color GetColor(string name) => m_Sheet.GetColor(name);
-        public void SetTexture(string name, Texture value) => m_Sheet.SetTexture(name, value);
-        public Texture GetTexture(string name) => m_Sheet.GetTexture(name);
+        public void SetFloat(string name, float value) => m_Values.SetFloat(name, value);
+        public float GetFloat(string name) => m_Values.GetFloat(name);
     }
 
     [Serializable]

@@ -169,6 +169,8 @@ namespace UnityEngine
         public bool ignoreParentGroups { get; set; }
     }
 
+    public class Font : Object { }
+
     [RequireComponent(typeof(RectTransform)), DisallowMultipleComponent]
     public sealed class CanvasRenderer : Component
     {
@@ -210,8 +212,6 @@ namespace UnityEngine.UI
         public Texture texture { get => m_Texture; set => m_Texture = value; }
         public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
     }
-
-    public class Font : Object { }
 
     public class Text : MaskableGraphic
     {

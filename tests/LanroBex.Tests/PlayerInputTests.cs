@@ -53,6 +53,8 @@ namespace LanroBex.Tests
             Host.Press(KeyCode.W); Host.Press(KeyCode.D);
             Host.PlayFor(0.5f);
             Assert.NotEqual(new Vector3(0f, 1.6f, 0f), fps.cameraPivot.localPosition);
+            float roll = Mathf.DeltaAngle(0f, fps.cameraPivot.localEulerAngles.z);
+            Assert.True(roll != 0f && Mathf.Abs(roll) <= fps.headBobRollAmplitude, $"roll {roll}");
             Host.PlayFor(0.5f);
             Near(new Vector3(5f, 1f, 5f), fps.transform.position);
             Host.Release(KeyCode.W); Host.Release(KeyCode.D);
