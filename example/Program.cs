@@ -1,6 +1,6 @@
 // The start: does the host's part as the Unity player would. It builds a small scene from the
 // real components with their fields set as in the inspector, plays frames with a few key presses
-// in play mode, and prints what the components computed.
+// in play mode, prints what the components computed, then an inspector with a button clicked.
 using System;
 using LanroBex.GameTools;
 using LanroBex.LightBeamSystem;
@@ -83,6 +83,14 @@ static class Program
         var mesh = sphere.GetComponent<MeshFilter>().sharedMesh;
         Console.WriteLine($"Sphere light mesh: {mesh.vertexCount} vertices, {mesh.triangles.Length} indices");
         Console.WriteLine($"Cursor: {Cursor.lockState}, visible {Cursor.visible}");
+
+        // The editor's inspector for a 004 sample, and one of its buttons clicked.
+        var sample = new GameObject("Sample").AddComponent<EditorExampleFull>();
+        var inspector = new Inspector(sample);
+        Console.WriteLine("--- Inspector of EditorExampleFull");
+        foreach (var line in inspector.Draw()) Console.WriteLine(line);
+        inspector.Click("Afficher un message");
+        Console.WriteLine($"Clicked \"Afficher un message\": logged \"{Host.Logs[^1].message}\"");
     }
 
     static void Report(string moment, GeoSunCyclePro cycle, SunClockHUDGeo hud, DayNightAudioGeo audio, FPSController fps)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LanroBex.GameTools;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityStandIn;
 using Xunit;
 
@@ -11,16 +10,13 @@ namespace LanroBex.Tests
     /// <summary>The sun cycle, its preset, clock HUD and day/night audio (J11-J16).</summary>
     public class EnvironmentTests : SceneTest
     {
-        /// <summary>A directional sun and a cycle on Paris, 21 June (UTC+1, DST on), events as the inspector makes them.</summary>
+        /// <summary>A directional sun and a cycle on Paris, 21 June (UTC+1, DST on).</summary>
         static GeoSunCyclePro Cycle(float hours, out Light sun)
         {
             sun = Make<Light>("Sun");
             sun.type = LightType.Directional;
             var cycle = Make<GeoSunCyclePro>();
             cycle.timeOfDayHours = hours;
-            cycle.onDayBegan = new UnityEvent(); cycle.onNightBegan = new UnityEvent();
-            cycle.onHourChanged = new UnityEvent<int>(); cycle.onMinuteChanged = new UnityEvent<int, int>();
-            cycle.onFormattedTime = new UnityEvent<string>();
             sun.gameObject.SetActive(true);
             return cycle;
         }
