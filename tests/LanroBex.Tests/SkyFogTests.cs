@@ -187,8 +187,7 @@ namespace LanroBex.Tests
             fader.enabled = false;                                          // outside: outdoor at once
             Assert.Equal((true, 0.03f), (RenderSettings.fog, RenderSettings.fogDensity));
 
-            fader.enabled = true;
-            Host.DrawGizmos(fader.gameObject);
+            Host.DrawGizmos(fader.gameObject);                              // drawn for a disabled script too
             Assert.Equal(new[] { "Cube", "WireCube", "Line", "Line", "Line" }, Drawn());
             Assert.Equal((Vector3.zero, Vector3.up * 0.75f), (Gizmos.drawn[2].a, Gizmos.drawn[2].b));
         }
