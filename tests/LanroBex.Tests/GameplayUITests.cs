@@ -309,7 +309,7 @@ namespace LanroBex.Tests
 
             Near(Quaternion.Euler(0, 99, 0) * Vector3.forward, spinner.transform.forward);   // 1.1 s at 90 deg/s
             Assert.All(heights, y => Assert.InRange(y, 1.5f, 2.5f));
-            Assert.True(heights.Max() - heights.Min() > 0.5f);       // 3 rad/s over 1 s: a real swing
+            Assert.True(heights.Max() - heights.Min() > 0.3f);       // 3 rad/s over 1 s swings at least 0.38, whatever the random phase
             Near(new Vector3(1, 0, 3), Vector3.Scale(spinner.transform.localPosition, new Vector3(1, 0, 1)));
             Assert.Equal(Quaternion.identity, still.transform.rotation);
             Assert.Equal(Vector3.zero, still.transform.localPosition);
