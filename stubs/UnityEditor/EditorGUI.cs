@@ -3,6 +3,7 @@
 // the host's answer for it, if any; PropertyField draws a field as the default inspector does, with Unity's own
 // Header, Space, Range and TextArea attributes.
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -22,8 +23,18 @@ namespace UnityEditor
     public static class EditorGUIUtility
     {
         internal static Vector2 s_IconSize;
-        /// <summary>A texture by name, from the icons the host gives the editor (Inspector.Icons); null when unknown.</summary>
-        public static Texture2D FindTexture(string name) => name != null && Inspector.Icons.TryGetValue(name, out var t) ? t : null;
+        /// <summary>A texture by name: one the host gave the editor (Inspector.Icons), else a .png of that name in the
+        /// project's "Editor Default Resources" folder; null when unknown.</summary>
+        public static Texture2D FindTexture(string name)
+        {
+            if (name == null) return null;
+            if (Inspector.Icons.TryGetValue(name, out var t)) return t;
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "LanroBex.sln"))) dir = dir.Parent;
+            var file = dir?.GetDirectories("Editor Default Resources").FirstOrDefault()?.GetFiles("*.png")
+                .FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f.Name), name, StringComparison.OrdinalIgnoreCase));
+            return file == null ? null : Inspector.Icons[name] = new Texture2D(1, 1) { name = Path.GetFileNameWithoutExtension(file.Name) };
+        }
         /// <summary>Size of the icons drawn next inside GUIContents; zero restores their own size.</summary>
         public static void SetIconSize(Vector2 size) => s_IconSize = size;
     }

@@ -12,7 +12,6 @@ namespace LanroBex.Tests
     /// inspector window for the 004 samples, SphereLightSystem and VehicleChaseCamera.</summary>
     public class InspectorTests : SceneTest
     {
-        public InspectorTests() { Inspector.Icons["logo"] = new Texture2D(32, 32) { name = "logo" }; }
 
         static string[] After(string[] lines, string line, int count) => lines.SkipWhile(l => l != line).Skip(1).Take(count).ToArray();
 
