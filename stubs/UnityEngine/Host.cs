@@ -42,7 +42,6 @@ namespace UnityStandIn
         static partial void AudioReset();
         static partial void AudioStep();
         static partial void UIReset();
-        static partial void MiscReset();
 
         /// <summary>A new, empty scene in edit mode: objects, time, input, settings and logs cleared.</summary>
         public static void NewScene()
@@ -52,7 +51,7 @@ namespace UnityStandIn
             tags.Clear(); tags.UnionWith(s_BuiltinTags);
             Application.isPlaying = false;
             Time.ResetClock();
-            InputReset(); PhysicsReset(); RenderReset(); AudioReset(); UIReset(); MiscReset();
+            InputReset(); PhysicsReset(); RenderReset(); AudioReset(); UIReset();
         }
 
         public static void AddTag(string tag) => tags.Add(tag);
@@ -82,14 +81,6 @@ namespace UnityStandIn
                         f.SetValue(c, f.GetValue(fresh));
         }
 
-        /// <summary>Leaves play mode: OnDisable and OnDestroy, then the edit-mode components wake again.</summary>
-        public static void ExitPlayMode()
-        {
-            foreach (var c in AllComponents()) { TearDown(c); c.m_Awoken = c.m_EnableCalled = c.m_Started = c.m_StartPending = false; }
-            Application.isPlaying = false;
-            foreach (var go in Roots()) RefreshTree(go);
-        }
-
         /// <summary>Plays one frame of the given length (seconds, unscaled).</summary>
         public static void Frame(float deltaTime = 1f / 60f)
         {
@@ -103,7 +94,7 @@ namespace UnityStandIn
                 }
             PhysicsStep();
             foreach (var c in Ordered()) if (c.m_Started && c.m_EnableCalled) Send(c, "Update");
-            StepCoroutines(w => w == null || (w is WaitForSeconds && Time.time >= 0) || w is CustomYieldInstruction);
+            StepCoroutines(w => w == null || w is CustomYieldInstruction);
             foreach (var c in Ordered()) if (c.m_Started && c.m_EnableCalled) Send(c, "LateUpdate");
             AudioStep();
             RenderFrame();
@@ -145,7 +136,7 @@ namespace UnityStandIn
 
         internal static IEnumerable<Object> FindAll(Type type, bool includeInactive)
             => s_Objects.Where(g => includeInactive || g.activeInHierarchy)
-                        .SelectMany(g => type == typeof(GameObject) ? new Object[] { g } : g.m_Components.Where(type.IsInstanceOfType).ToArray<Object>())
+                        .SelectMany(g => g.m_Components.Where(type.IsInstanceOfType))
                         .ToArray();
 
         static bool Runs(Component c) => c is MonoBehaviour && (Application.isPlaying
