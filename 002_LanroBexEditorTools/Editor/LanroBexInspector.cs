@@ -128,7 +128,7 @@ namespace LanroBex.EditorTools {
         // The entries a Dropdown names: what its method (any access, no parameters) returns; an error box if there is none.
         object[] Entries(string methodName) {
             var method = Members<MethodInfo>(t => t.GetMethods(Declared)).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == 0);
-            if (method?.Invoke(method.IsStatic ? null : target, null) is IEnumerable entries) return entries.Cast<object>().ToArray();
+            if (method?.Invoke(target, null) is IEnumerable entries) return entries.Cast<object>().ToArray();
             EditorGUILayout.HelpBox($"No method '{methodName}' returning the entries", MessageType.Error);
             return null;
         }
@@ -137,13 +137,13 @@ namespace LanroBex.EditorTools {
             foreach (var m in Members<MethodInfo>(t => t.GetMethods(Declared))) {
                 var parameters = m.GetParameters();
                 if (m.GetCustomAttribute<ButtonAttribute>() is ButtonAttribute button && parameters.Length == 0) {
-                    if (GUILayout.Button(button.Label ?? button.MethodName)) m.Invoke(m.IsStatic ? null : target, null);
+                    if (GUILayout.Button(button.Label ?? button.MethodName)) m.Invoke(target, null);
                 } else if (m.GetCustomAttribute<ToggleAttribute>() is ToggleAttribute toggle && parameters.Length == 1 && parameters[0].ParameterType == typeof(bool)) {
                     toggles.TryGetValue(m, out bool on);
                     bool now = EditorGUILayout.Toggle(toggle.Label ?? m.Name, on);
                     if (now != on) {
                         toggles[m] = now;
-                        m.Invoke(m.IsStatic ? null : target, new object[] { now });
+                        m.Invoke(target, new object[] { now });
                     }
                 }
             }

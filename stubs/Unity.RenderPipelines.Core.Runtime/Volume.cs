@@ -10,7 +10,7 @@ namespace UnityEngine.Rendering
     public class Volume : MonoBehaviour
     {
         VolumeProfile m_Profile;
-        public bool isGlobal { get; set; } = true;
+        public bool isGlobal { get; set; }
         public float priority { get; set; }
         // Without an assigned profile, reading it makes an empty instance, as Unity does.
         public VolumeProfile profile { get => m_Profile ??= ScriptableObject.CreateInstance<VolumeProfile>(); set => m_Profile = value; }
@@ -21,13 +21,10 @@ namespace UnityEngine.Rendering
     {
         public List<VolumeComponent> components = new List<VolumeComponent>();
 
-        public bool Has(Type type) => components.Exists(c => c.GetType() == type);
-
         public T Add<T>(bool overrides = false) where T : VolumeComponent
         {
-            if (Has(typeof(T))) throw new InvalidOperationException("Component already exists in the volume");
+            if (components.Exists(c => c.GetType() == typeof(T))) throw new InvalidOperationException("Component already exists in the volume");
             var component = CreateInstance<T>();
-            component.name = typeof(T).Name;
             component.SetAllOverridesTo(overrides);
             components.Add(component);
             return component;
@@ -37,7 +34,7 @@ namespace UnityEngine.Rendering
     /// <summary>A group of volume parameters (one effect's settings).</summary>
     public class VolumeComponent : ScriptableObject
     {
-        public bool active { get; set; } = true;
+        public bool active { get; set; }
 
         internal void SetAllOverridesTo(bool state)
         {
@@ -54,13 +51,12 @@ namespace UnityEngine.Rendering
     /// <summary>A setting of a volume component; only an overridden one takes part in blending.</summary>
     public class VolumeParameter<T> : VolumeParameter
     {
-        protected T m_Value;
-        public VolumeParameter(T value, bool overrideState = false) { m_Value = value; this.overrideState = overrideState; }
-        public virtual T value { get => m_Value; set => m_Value = value; }
-        public void Override(T x) { overrideState = true; m_Value = x; }
+        public VolumeParameter(T value) { this.value = value; }
+        public T value { get; set; }
+        public void Override(T x) { overrideState = true; value = x; }
     }
 
-    public class BoolParameter : VolumeParameter<bool> { public BoolParameter(bool value, bool overrideState = false) : base(value, overrideState) { } }
-    public class FloatParameter : VolumeParameter<float> { public FloatParameter(float value, bool overrideState = false) : base(value, overrideState) { } }
-    public class ColorParameter : VolumeParameter<Color> { public ColorParameter(Color value, bool overrideState = false) : base(value, overrideState) { } }
+    public class BoolParameter : VolumeParameter<bool> { public BoolParameter(bool value) : base(value) { } }
+    public class FloatParameter : VolumeParameter<float> { public FloatParameter(float value) : base(value) { } }
+    public class ColorParameter : VolumeParameter<Color> { public ColorParameter(Color value) : base(value) { } }
 }

@@ -3,7 +3,6 @@
 // readonly, of a type Unity serializes), read by reflection; ApplyModifiedProperties writes the changed ones back
 // and raises OnValidate, as the editor does. Nested paths and multi-object editing are not stood in for.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -21,7 +20,6 @@ namespace UnityEditor
     {
         internal readonly Type m_InspectedType;
         internal readonly bool m_EditorForChildClasses;
-        public CustomEditor(Type inspectedType) : this(inspectedType, false) { }
         public CustomEditor(Type inspectedType, bool editorForChildClasses) { m_InspectedType = inspectedType; m_EditorForChildClasses = editorForChildClasses; }
     }
 
@@ -31,18 +29,12 @@ namespace UnityEditor
         public Object target { get; private set; }
         public SerializedObject serializedObject => m_SerializedObject ??= new SerializedObject(target);
 
-        /// <summary>Without a custom editor, the generic inspector: every visible serialized field.</summary>
-        public virtual void OnInspectorGUI() => DrawDefaultInspector();
-        public bool DrawDefaultInspector()
-        {
-            serializedObject.Update();
-            foreach (var p in serializedObject.m_Properties.Where(p => !p.m_Field.IsDefined(typeof(HideInInspector))))
-                EditorGUILayout.PropertyField(p, true);
-            return serializedObject.ApplyModifiedProperties();
-        }
+        /// <summary>The generic inspector is not stood in for: the project's custom editor covers every MonoBehaviour and
+        /// ScriptableObject, and the engine's own types hold no serialized fields here.</summary>
+        public virtual void OnInspectorGUI() { }
 
         /// <summary>The editor Unity picks for the object: a CustomEditor for its exact type first, then one for the nearest
-        /// base type that is marked for child classes, else the generic inspector.</summary>
+        /// base type that is marked for child classes, else the base editor.</summary>
         public static Editor CreateEditor(Object targetObject)
         {
             var type = typeof(Editor);
@@ -50,7 +42,6 @@ namespace UnityEditor
                 type = s_Editors.Value.FirstOrDefault(e => e.a.m_InspectedType == t && (t == targetObject.GetType() || e.a.m_EditorForChildClasses)).type ?? type;
             var editor = (Editor)Activator.CreateInstance(type, true);
             editor.target = targetObject;
-            Host.Send(editor, "OnEnable");
             return editor;
         }
         static readonly Lazy<(Type type, CustomEditor a)[]> s_Editors = new Lazy<(Type, CustomEditor)[]>(() =>
@@ -65,8 +56,7 @@ namespace UnityEditor
 
     public enum SerializedPropertyType
     {
-        Generic = -1, Integer, Boolean, Float, String, Color, ObjectReference, LayerMask, Enum, Vector2, Vector3, Vector4, Rect,
-        ArraySize, Character, AnimationCurve
+        Generic, Integer, Boolean, Float, String, Color, ObjectReference, LayerMask, Enum, Vector2, Vector3, AnimationCurve
     }
 
     public class SerializedObject
@@ -80,16 +70,16 @@ namespace UnityEditor
             var chain = new List<Type>();   // base class first, as Unity lays the fields out; the engine's own types hold none
             for (var t = obj.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType) chain.Insert(0, t);
             foreach (var f in chain.SelectMany(t => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)))
-                if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serialized(f.FieldType, false))
+                if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serialized(f.FieldType))
                     m_Properties.Add(new SerializedProperty(f));
             Update();
         }
-        static bool Serialized(Type t, bool element)
+        // A type Unity serializes, or an array or List of one.
+        static bool Serialized(Type t)
         {
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
-            if (t.IsArray) return !element && t.GetArrayRank() == 1 && Serialized(t.GetElementType(), true);
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return !element && Serialized(t.GetGenericArguments()[0], true);
-            return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !typeof(IEnumerable).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t);
+            if (t.IsArray) t = t.GetElementType();
+            else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) t = t.GetGenericArguments()[0];
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsDefined(typeof(SerializableAttribute), false);
         }
 
         /// <summary>Reads the target's values again, dropping changes not applied.</summary>
@@ -119,8 +109,7 @@ namespace UnityEditor
             {
                 var t = m_Field.FieldType;
                 if (t == typeof(bool)) return SerializedPropertyType.Boolean;
-                if (t == typeof(float) || t == typeof(double)) return SerializedPropertyType.Float;
-                if (t == typeof(char)) return SerializedPropertyType.Character;
+                if (t == typeof(float)) return SerializedPropertyType.Float;
                 if (t.IsEnum) return SerializedPropertyType.Enum;
                 if (t.IsPrimitive) return SerializedPropertyType.Integer;
                 if (typeof(Object).IsAssignableFrom(t)) return SerializedPropertyType.ObjectReference;
@@ -135,13 +124,13 @@ namespace UnityEditor
             get => m_Value;
             set { var v = Coerce(value, m_Field.FieldType); if (!Equals(v, m_Value)) { m_Value = v; m_Modified = true; } }
         }
-        public bool boolValue { get => (bool)m_Value; set => boxedValue = value; }
+        public bool boolValue => (bool)m_Value;
         public int intValue { get => Convert.ToInt32(m_Value); set => boxedValue = value; }
-        public float floatValue { get => Convert.ToSingle(m_Value); set => boxedValue = value; }
+        public float floatValue => Convert.ToSingle(m_Value);
         public string stringValue { get => (string)m_Value; set => boxedValue = value; }
-        public Color colorValue { get => (Color)m_Value; set => boxedValue = value; }
+        public Color colorValue => (Color)m_Value;
         public Vector2 vector2Value { get => (Vector2)m_Value; set => boxedValue = value; }
-        public string[] enumNames => m_Field.FieldType.IsEnum ? Enum.GetNames(m_Field.FieldType) : new string[0];
+        public string[] enumNames => Enum.GetNames(m_Field.FieldType);
         public int enumValueIndex => m_Field.FieldType.IsEnum ? Array.IndexOf(Enum.GetValues(m_Field.FieldType), m_Value) : -1;
 
         internal static object Coerce(object v, Type t)

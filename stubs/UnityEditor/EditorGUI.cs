@@ -3,6 +3,7 @@
 // the host's answer for it, if any; PropertyField draws a field as the default inspector does, with Unity's own
 // Header, Space, Range and TextArea attributes.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -12,7 +13,7 @@ using static System.FormattableString;
 
 namespace UnityEditor
 {
-    public enum MessageType { None, Info, Warning, Error }
+    public enum MessageType { Info, Warning, Error }
 
     public static class EditorStyles
     {
@@ -23,17 +24,17 @@ namespace UnityEditor
     public static class EditorGUIUtility
     {
         internal static Vector2 s_IconSize;
-        /// <summary>A texture by name: one the host gave the editor (Inspector.Icons), else a .png of that name in the
-        /// project's "Editor Default Resources" folder; null when unknown.</summary>
+        static readonly Dictionary<string, Texture2D> s_Icons = new Dictionary<string, Texture2D>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>A texture by name, any case: a .png of that name in the project's "Editor Default Resources" folder,
+        /// loaded once; null when unknown.</summary>
         public static Texture2D FindTexture(string name)
         {
-            if (name == null) return null;
-            if (Inspector.Icons.TryGetValue(name, out var t)) return t;
+            if (s_Icons.TryGetValue(name, out var t)) return t;
             var dir = new DirectoryInfo(AppContext.BaseDirectory);
             while (dir != null && !File.Exists(Path.Combine(dir.FullName, "LanroBex.sln"))) dir = dir.Parent;
             var file = dir?.GetDirectories("Editor Default Resources").FirstOrDefault()?.GetFiles("*.png")
                 .FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f.Name), name, StringComparison.OrdinalIgnoreCase));
-            return file == null ? null : Inspector.Icons[name] = new Texture2D(1, 1) { name = Path.GetFileNameWithoutExtension(file.Name) };
+            return file == null ? null : s_Icons[name] = new Texture2D(1, 1) { name = Path.GetFileNameWithoutExtension(file.Name) };
         }
         /// <summary>Size of the icons drawn next inside GUIContents; zero restores their own size.</summary>
         public static void SetIconSize(Vector2 size) => s_IconSize = size;
@@ -48,7 +49,7 @@ namespace UnityEditor
 
     public static class EditorGUILayout
     {
-        public static Rect GetControlRect(bool hasLabel, float height, params GUILayoutOption[] options) => new Rect(0f, 0f, 0f, height);
+        public static Rect GetControlRect(bool hasLabel, float height) => new Rect(0f, 0f, 0f, height);
         public static void Space(float width) => Inspector.Record("Space", Invariant($"{width}"));
         public static void HelpBox(string message, MessageType type) => Inspector.Record("HelpBox", message, null, type.ToString());
 
@@ -58,7 +59,7 @@ namespace UnityEditor
             Inspector.Record("Foldout", content, foldout ? "open" : "closed");
             return foldout;
         }
-        public static bool Toggle(string label, bool value, params GUILayoutOption[] options)
+        public static bool Toggle(string label, bool value)
         {
             value = Flip(label, value);
             Inspector.Record("Toggle", label, value.ToString());
@@ -66,29 +67,29 @@ namespace UnityEditor
         }
         static bool Flip(string label, bool value) => Inspector.Answer(label, out var a) ? a == Inspector.Clicked ? !value : Convert.ToBoolean(a) : value;
 
-        public static int Popup(string label, int selectedIndex, string[] displayedOptions, params GUILayoutOption[] options)
+        /// <summary>The host picks an entry by its text.</summary>
+        public static int Popup(string label, int selectedIndex, string[] displayedOptions)
         {
-            if (Inspector.Answer(label, out var a)) selectedIndex = a is string s ? Inspector.Index(displayedOptions, s) : Convert.ToInt32(a);
-            Inspector.Record("Popup", label, selectedIndex >= 0 && selectedIndex < displayedOptions.Length ? displayedOptions[selectedIndex] : "", string.Join(" | ", displayedOptions));
+            if (Inspector.Answer(label, out var a)) selectedIndex = Inspector.Index(displayedOptions, (string)a);
+            Inspector.Record("Popup", label, selectedIndex >= 0 ? displayedOptions[selectedIndex] : "", string.Join(" | ", displayedOptions));
             return selectedIndex;
         }
-        /// <summary>Several entries as bits of a mask; the host answers with the entries' texts or a mask.</summary>
-        public static int MaskField(string label, int mask, string[] displayedOptions, params GUILayoutOption[] options)
+        /// <summary>Several entries as bits of a mask; the host answers with the entries' texts.</summary>
+        public static int MaskField(string label, int mask, string[] displayedOptions)
         {
-            if (Inspector.Answer(label, out var a))
-                mask = a is string[] picked ? picked.Aggregate(0, (m, s) => m | 1 << Inspector.Index(displayedOptions, s)) : Convert.ToInt32(a);
+            if (Inspector.Answer(label, out var a)) mask = ((string[])a).Aggregate(0, (m, s) => m | 1 << Inspector.Index(displayedOptions, s));
             Inspector.Record("MaskField", label, string.Join(", ", displayedOptions.Where((_, i) => (mask & 1 << i) != 0)), string.Join(" | ", displayedOptions));
             return mask;
         }
         /// <summary>A popup of the project's tags.</summary>
-        public static string TagField(string label, string tag, params GUILayoutOption[] options)
+        public static string TagField(string label, string tag)
         {
             var tags = UnityEditorInternal.InternalEditorUtility.tags;
             if (Inspector.Answer(label, out var a)) tag = tags[Inspector.Index(tags, (string)a)];
             Inspector.Record("TagField", label, string.IsNullOrEmpty(tag) ? "Untagged" : tag, string.Join(" | ", tags));
             return tag;
         }
-        public static void MinMaxSlider(string label, ref float minValue, ref float maxValue, float minLimit, float maxLimit, params GUILayoutOption[] options)
+        public static void MinMaxSlider(string label, ref float minValue, ref float maxValue, float minLimit, float maxLimit)
         {
             if (Inspector.Answer(label, out var a)) { var v = (Vector2)a; minValue = v.x; maxValue = v.y; }
             Inspector.Record("MinMaxSlider", label, Invariant($"{minValue} - {maxValue}"), Invariant($"{minLimit}..{maxLimit}"));
@@ -96,7 +97,7 @@ namespace UnityEditor
 
         /// <summary>A serialized field as Unity's default inspector draws it: its Header and Space decorators, then a
         /// slider for Range, a text area for TextArea, else the field for its type.</summary>
-        public static bool PropertyField(SerializedProperty property, bool includeChildren, params GUILayoutOption[] options)
+        public static void PropertyField(SerializedProperty property, bool includeChildren)
         {
             var field = property.m_Field;
             foreach (var a in field.GetCustomAttributes<PropertyAttribute>(true))
@@ -119,7 +120,6 @@ namespace UnityEditor
             if (range != null && !Equals(value, old)) value = Mathf.Clamp(Convert.ToSingle(value), range.min, range.max);
             Inspector.Record(kind, text, Inspector.Show(value, field.FieldType), range != null ? Invariant($"{range.min}..{range.max}") : null);
             property.boxedValue = value;
-            return false;
         }
     }
 }

@@ -7,8 +7,8 @@ namespace UnityEngine
 {
     public class GUIContent
     {
-        public string text { get; set; }
-        public Texture image { get; set; }
+        public string text { get; }
+        public Texture image { get; }
         public GUIContent(string text) : this(text, (Texture)null) { }
         public GUIContent(Texture image) : this("", image) { }
         public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
@@ -20,13 +20,9 @@ namespace UnityEngine
     {
         public TextAnchor alignment { get; set; }
         public int fontSize { get; set; }
-        public GUIStyleState normal { get; set; } = new GUIStyleState();
+        public GUIStyleState normal { get; } = new GUIStyleState();
         public GUIStyle() { }
-        public GUIStyle(GUIStyle other)
-        {
-            alignment = other.alignment; fontSize = other.fontSize;
-            normal = new GUIStyleState { textColor = other.normal.textColor };
-        }
+        public GUIStyle(GUIStyle other) { alignment = other.alignment; fontSize = other.fontSize; normal.textColor = other.normal.textColor; }
     }
 
     public sealed class GUILayoutOption { internal readonly bool m_Height; internal readonly float m_Value; internal GUILayoutOption(bool height, float value) { m_Height = height; m_Value = value; } }
@@ -42,23 +38,23 @@ namespace UnityEngine
         public static GUILayoutOption Width(float width) => new GUILayoutOption(false, width);
         public static GUILayoutOption Height(float height) => new GUILayoutOption(true, height);
 
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) => Label(new GUIContent(text), style, options);
+        public static void Label(string text, GUIStyle style) => Label(new GUIContent(text), style);
         public static void Label(GUIContent content, params GUILayoutOption[] options) => Label(content, null, options);
         public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
             => Inspector.Record("Label", content.text, null, Inspector.Look(content, style, options, false));
         public static void Box(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
             => Inspector.Record("Box", content.text, null, Inspector.Look(content, style, options, true));
-        public static bool Button(string text, params GUILayoutOption[] options)
+        public static bool Button(string text)
         {
             bool clicked = Inspector.Answer(text, out _);
             Inspector.Record("Button", text);
             return clicked;
         }
         /// <summary>A row of tabs; the host picks one by its text.</summary>
-        public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options)
+        public static int Toolbar(int selected, string[] texts)
         {
             for (int i = 0; i < texts.Length; i++) if (Inspector.Answer(texts[i], out _)) selected = i;
-            Inspector.Record("Toolbar", string.Join(" | ", texts), selected >= 0 && selected < texts.Length ? texts[selected] : "");
+            Inspector.Record("Toolbar", string.Join(" | ", texts), texts[selected]);
             return selected;
         }
     }

@@ -16,8 +16,6 @@ namespace UnityStandIn
 {
     public sealed class Inspector
     {
-        /// <summary>The icons the editor finds by name (EditorGUIUtility.FindTexture), any case, as the project's assets.</summary>
-        public static readonly Dictionary<string, Texture2D> Icons = new Dictionary<string, Texture2D>(StringComparer.OrdinalIgnoreCase);
         internal static readonly object Clicked = new object();
         static Inspector s_Current;
 
@@ -26,8 +24,8 @@ namespace UnityStandIn
         object m_Answer;
         bool m_Used;
 
-        public Editor editor { get; }
-        public Inspector(Object selected) { editor = Editor.CreateEditor(selected); }
+        readonly Editor m_Editor;
+        public Inspector(Object selected) { m_Editor = Editor.CreateEditor(selected); }
 
         /// <summary>One pass of the inspector; returns the controls drawn, one line each (indented by EditorGUI.indentLevel).</summary>
         public string[] Draw()
@@ -35,19 +33,19 @@ namespace UnityStandIn
             m_Lines.Clear();
             s_Current = this;
             GUI.backgroundColor = Color.white; EditorGUI.indentLevel = 0; EditorGUIUtility.s_IconSize = Vector2.zero;
-            try { editor.OnInspectorGUI(); }
+            try { m_Editor.OnInspectorGUI(); }
             finally { s_Current = null; }
             return m_Lines.ToArray();
         }
         /// <summary>Clicks the control with this label (a button, toggle or foldout; a tab by its text), then redraws.</summary>
         public string[] Click(string label) => Set(label, Clicked);
-        /// <summary>Gives the control with this label a value (a popup entry by text, a mask by its entries' texts), then redraws.</summary>
+        /// <summary>Gives the control with this label a value (a popup entry by its text, a mask by its entries' texts), then redraws.</summary>
         public string[] Set(string label, object value)
         {
             m_Label = label; m_Answer = value; m_Used = false;
             try { Draw(); }
             finally { m_Label = null; }
-            if (!m_Used) throw new InvalidOperationException($"No control '{label}' in the inspector of {editor.target}.");
+            if (!m_Used) throw new InvalidOperationException($"No control '{label}' in the inspector of {m_Editor.target}.");
             return Draw();
         }
 
@@ -57,7 +55,7 @@ namespace UnityStandIn
         {
             var c = s_Current;
             answer = null;
-            if (c == null || c.m_Label == null || c.m_Used || c.m_Label != label) return false;
+            if (c == null || c.m_Used || c.m_Label != label) return false;
             c.m_Used = true;
             answer = c.m_Answer;
             return true;

@@ -6,23 +6,20 @@ using UnityStandIn;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Linear = 1 }
 
     public sealed class AudioClip : Object
     {
         AudioClip() { }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
         /// <summary>Seconds: samples per channel over the sample rate.</summary>
-        public float length => frequency > 0 ? (float)samples / frequency : 0f;
+        public float length { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             if (channels <= 0) throw new ArgumentException("Number of channels must be greater than zero.");
             if (frequency <= 0) throw new ArgumentException("Frequency must be greater than zero.");
             if (lengthSamples <= 0) throw new ArgumentException("Length of created clip must be larger than 0.");
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, length = (float)lengthSamples / frequency };
         }
     }
 
@@ -35,15 +32,14 @@ namespace UnityEngine
 
         public AudioClip clip;
         public bool loop;
-        public bool playOnAwake = true;
-        float m_Volume = 1f, m_Pitch = 1f, m_SpatialBlend, m_Doppler = 1f, m_MinDistance = 1f, m_MaxDistance = 500f;
+        public bool playOnAwake;
+        float m_Volume = 1f;
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
-        public float pitch { get => m_Pitch; set => m_Pitch = Mathf.Clamp(value, -3f, 3f); }
-        public float spatialBlend { get => m_SpatialBlend; set => m_SpatialBlend = Mathf.Clamp01(value); }
-        public float dopplerLevel { get => m_Doppler; set => m_Doppler = Mathf.Clamp(value, 0f, 5f); }
-        public float minDistance { get => m_MinDistance; set => m_MinDistance = Mathf.Max(0f, value); }
-        public float maxDistance { get => m_MaxDistance; set => m_MaxDistance = Mathf.Max(m_MinDistance, value); }
-        public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
+        public float spatialBlend { get; set; }
+        public float dopplerLevel { get; set; }
+        public float minDistance { get; set; }
+        public float maxDistance { get; set; }
+        public AudioRolloffMode rolloffMode;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
 
         /// <summary>True while the clip or a one-shot sounds (not while paused) on an active, enabled source.</summary>
@@ -68,7 +64,6 @@ namespace UnityEngine
         /// <summary>Resumes a paused source; a stopped one stays silent.</summary>
         public void UnPause() => m_Paused = false;
 
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         /// <summary>Plays the clip once over whatever sounds; the host records it in Host.OneShots.</summary>
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
@@ -79,17 +74,16 @@ namespace UnityEngine
             Host.s_Sounding.Add(this);
         }
 
-        /// <summary>One frame of playback: positions move on with real time times pitch; an ended clip stops.</summary>
+        /// <summary>One frame of playback: positions move on with real time; an ended clip stops.</summary>
         internal void Advance(float dt)
         {
             if (!isActiveAndEnabled) { Stop(); return; }
             if (m_Paused) return;
-            float step = dt * Mathf.Abs(m_Pitch);
-            for (int i = m_OneShots.Count - 1; i >= 0; i--) if ((m_OneShots[i] -= step) <= 0f) m_OneShots.RemoveAt(i);
+            for (int i = m_OneShots.Count - 1; i >= 0; i--) if ((m_OneShots[i] -= dt) <= 0f) m_OneShots.RemoveAt(i);
             if (m_ClipOn)
             {
-                m_Time += step;
-                if (loop) m_Time = clip != null && clip.length > 0f ? m_Time % clip.length : 0f;
+                m_Time += dt;
+                if (loop) m_Time = clip != null ? m_Time % clip.length : 0f;
                 else if (clip == null || m_Time >= clip.length) { m_ClipOn = false; m_Time = 0f; }
             }
             if (!m_ClipOn && m_OneShots.Count == 0) Host.s_Sounding.Remove(this);

@@ -12,26 +12,21 @@ namespace UnityEngine
         public Keyframe(float time, float value, float inTangent, float outTangent)
         { m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; }
 
-        public float time { get => m_Time; set => m_Time = value; }
-        public float value { get => m_Value; set => m_Value = value; }
-        public float inTangent { get => m_InTangent; set => m_InTangent = value; }
-        public float outTangent { get => m_OutTangent; set => m_OutTangent = value; }
+        public float time => m_Time;
+        public float value => m_Value;
+        public float inTangent => m_InTangent;
+        public float outTangent => m_OutTangent;
     }
 
     [Serializable]
     public class AnimationCurve
     {
-        Keyframe[] m_Keys = new Keyframe[0];
+        Keyframe[] m_Keys;
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+        public AnimationCurve(params Keyframe[] keys) { m_Keys = (keys ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); }
 
         // A copy, sorted by time, as Unity keeps them.
-        public Keyframe[] keys
-        {
-            get => (Keyframe[])m_Keys.Clone();
-            set => m_Keys = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray();
-        }
-        public int length => m_Keys.Length;
+        public Keyframe[] keys => (Keyframe[])m_Keys.Clone();
 
         // Cubic Hermite between neighbouring keys using the out-tangent of the left key and the
         // in-tangent of the right one (slopes per unit time); an infinite tangent holds the left value.
@@ -67,8 +62,6 @@ namespace UnityEngine
         }
     }
 
-    public enum GradientMode { Blend = 0, Fixed = 1 }
-
     [Serializable]
     public struct GradientColorKey
     {
@@ -91,9 +84,7 @@ namespace UnityEngine
         // A new gradient is white and opaque from 0 to 1, as in Unity.
         GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-        GradientMode m_Mode;
 
-        public GradientMode mode { get => m_Mode; set => m_Mode = value; }
         public GradientColorKey[] colorKeys
         {
             get => (GradientColorKey[])m_ColorKeys.Clone();
@@ -105,14 +96,8 @@ namespace UnityEngine
             set => m_AlphaKeys = (value ?? new GradientAlphaKey[0]).OrderBy(k => k.time).ToArray();
         }
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
-
-        // Colour and alpha are sampled from their own keys: linear between keys in Blend mode, the
-        // next key's value in Fixed mode, the end keys' values outside.
+        // Colour and alpha are sampled from their own keys: linear between keys (Unity's Blend mode),
+        // the end keys' values outside.
         public Color Evaluate(float time)
         {
             var c = Color.white;
@@ -130,11 +115,11 @@ namespace UnityEngine
             return new Color(c.r, c.g, c.b, a);
         }
 
-        void Segment(int n, Func<int, float> timeOf, float t, out int i0, out int i1, out float f)
+        static void Segment(int n, Func<int, float> timeOf, float t, out int i0, out int i1, out float f)
         {
             i1 = 0;
             while (i1 < n && timeOf(i1) < t) i1++;
-            if (i1 == 0 || i1 == n || m_Mode == GradientMode.Fixed) { i0 = i1 = Math.Min(i1, n - 1); f = 0f; return; }
+            if (i1 == 0 || i1 == n) { i0 = i1 = Math.Min(i1, n - 1); f = 0f; return; }
             i0 = i1 - 1;
             float span = timeOf(i1) - timeOf(i0);
             f = span > 0f ? (t - timeOf(i0)) / span : 1f;

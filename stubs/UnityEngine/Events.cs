@@ -18,7 +18,6 @@ namespace UnityEngine.Events
         private protected void Add(Delegate d) { if (d != null) Calls.Add(d); }
         private protected void Remove(Delegate d) => Calls.Remove(d);
         private protected Delegate[] Snapshot() => Calls.ToArray();
-        public void RemoveAllListeners() => Calls.Clear();
     }
 
     [Serializable]

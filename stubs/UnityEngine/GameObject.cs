@@ -12,20 +12,17 @@ namespace UnityEngine
         [NonSerialized] bool m_ActiveSelf = true;
         [NonSerialized] string m_Tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name, params Type[] components) : this(name, true, components) { }
-        internal GameObject(string name, bool register, params Type[] components)
+        public GameObject(string name, params Type[] components)
         {
             this.name = name;
             var t = new Transform();
             t.m_GameObject = this;
             m_Components.Add(t);
-            if (register) Host.Register(this);
+            Host.Register(this);
             foreach (var c in components) AddComponent(c);
         }
 
         public Transform transform => (Transform)m_Components[0];
-        public GameObject gameObject => this;
         public int layer { get; set; }
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy => m_ActiveSelf && !m_Destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
@@ -53,7 +50,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => m_Components.FirstOrDefault(type.IsInstanceOfType);
         public T GetComponent<T>() => (T)(object)m_Components.FirstOrDefault(c => c is T);
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -79,9 +75,7 @@ namespace UnityEngine
             return default;
         }
 
-        public static GameObject Find(string name) => Host.AllGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             if (!Host.tags.Contains(tag)) throw new UnityException($"Tag: {tag} is not defined.");

@@ -22,7 +22,7 @@ namespace UnityStandIn
         static partial void InputEndFrame() => Input.EndFrame();
 
         /// <summary>Holds the key down (or lets it go) until told otherwise.</summary>
-        public static void SetKey(KeyCode key, bool down) { if (down) Input.held.Add(key); else Input.held.Remove(key); }
+        static void SetKey(KeyCode key, bool down) { if (down) Input.held.Add(key); else Input.held.Remove(key); }
         public static void Press(KeyCode key) => SetKey(key, true);
         public static void Release(KeyCode key) => SetKey(key, false);
         /// <summary>Holds mouse button 0 (left), 1 (right) or 2 (middle) down or lets it go.</summary>
@@ -38,7 +38,7 @@ namespace UnityStandIn
         public static void SetAxis(string name, float value) => Input.axes[name] = value;
 
         /// <summary>Actuates an action (a button press is 1): started if it was waiting, then performed; only an enabled action reacts.</summary>
-        public static void Perform(InputAction action, float value = 1f) => s_ActionQueue.Add((action, value));
+        public static void Perform(InputAction action) => s_ActionQueue.Add((action, 1f));
         public static void Perform(InputAction action, Vector2 value) => s_ActionQueue.Add((action, value));
         /// <summary>Lets the action's control go: canceled, and its value back to default.</summary>
         public static void Release(InputAction action) => s_ActionQueue.Add((action, null));

@@ -35,8 +35,8 @@ namespace UnityStandIn
             bool srp = GraphicsSettings.currentRenderPipeline != null;
             foreach (var cam in FindAll(typeof(Camera), false).Cast<Camera>().Where(c => c.isActiveAndEnabled).OrderBy(c => c.depth).ToArray())
             {
-                if (srp) RenderPipelineManager.Render(cam, true); else Camera.onPreCull?.Invoke(cam);
-                if (srp) RenderPipelineManager.Render(cam, false); else Camera.onPostRender?.Invoke(cam);
+                if (srp) RenderPipelineManager.Render(cam);
+                else { Camera.onPreCull?.Invoke(cam); Camera.onPostRender?.Invoke(cam); }
             }
         }
     }

@@ -18,7 +18,7 @@ namespace UnityStandIn
     {
         static readonly List<GameObject> s_Objects = new List<GameObject>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        static readonly List<(Object obj, float at)> s_DestroyQueue = new List<(Object, float)>();
+        static readonly List<Object> s_DestroyQueue = new List<Object>();
         static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
         static readonly string[] s_BuiltinTags = { "Untagged", "Respawn", "Finish", "EditorOnly", "MainCamera", "Player", "GameController" };
         internal static readonly HashSet<string> tags = new HashSet<string>(s_BuiltinTags);
@@ -94,12 +94,12 @@ namespace UnityStandIn
                 }
             PhysicsStep();
             foreach (var c in Ordered()) if (c.m_Started && c.m_EnableCalled) Send(c, "Update");
-            StepCoroutines(w => w == null || w is CustomYieldInstruction);
+            StepCoroutines();
             foreach (var c in Ordered()) if (c.m_Started && c.m_EnableCalled) Send(c, "LateUpdate");
             AudioStep();
             RenderFrame();
-            StepCoroutines(w => w is WaitForEndOfFrame);
-            foreach (var d in s_DestroyQueue.Where(d => d.at <= Time.time).ToList()) { s_DestroyQueue.Remove(d); d.obj.DestroyNow(); }
+            foreach (var d in s_DestroyQueue.ToArray()) d.DestroyNow();
+            s_DestroyQueue.Clear();
             InputEndFrame();
         }
         public static void Frames(int count, float deltaTime = 1f / 60f) { for (int i = 0; i < count; i++) Frame(deltaTime); }
@@ -165,7 +165,7 @@ namespace UnityStandIn
                 return null;
             }
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+                foreach (var req in new[] { r.m_Type0, r.m_Type1 })
                     if (req != null && go.GetComponent(req) == null) AddComponent(go, req);
             var c = (Component)Activator.CreateInstance(type, true);
             InitSerialized(c, 0);
@@ -239,7 +239,7 @@ namespace UnityStandIn
             foreach (var c in go.m_Components.ToArray()) if (c.m_Awoken) Send(c, message);
             foreach (var child in go.transform.m_Children.ToArray()) SendTree(child.gameObject, message);
         }
-        internal static void QueueDestroy(Object obj, float at) => s_DestroyQueue.Add((obj, at));
+        internal static void QueueDestroy(Object obj) => s_DestroyQueue.Add(obj);
 
         /// <summary>Calls a message method by name on the target, whatever its access, as Unity does.</summary>
         public static object Send(Object target, string message, params object[] args)
@@ -268,33 +268,28 @@ namespace UnityStandIn
         static void Step(Coroutine c)
         {
             if (c.m_Done) return;
-            c.m_ResumeAt = Time.frameCount;
+            c.m_SteppedFrame = Time.frameCount;
             bool more;
             try { more = c.m_Routine.MoveNext(); }
             catch (Exception e) { Debug.LogException(e, c.m_Owner); more = false; }
             if (c.m_Done) return;
             if (!more) { Finish(c); return; }
             object y = c.m_Routine.Current;
-            c.m_Wait = y;
-            if (y is WaitForSeconds w) c.m_Wait = new WaitUntil(ResumeAfter(Time.time + w.m_Seconds));
-            else if (y is Coroutine other && other.m_Done) c.m_Wait = null;
-            else if (y is IEnumerator nested && y is not CustomYieldInstruction) c.m_Wait = StartCoroutine(c.m_Owner, nested);
+            if (y is WaitForSeconds w) { float at = Time.time + w.m_Seconds; c.m_Wait = (Func<bool>)(() => Time.time >= at); }
+            else c.m_Wait = y is IEnumerator nested ? StartCoroutine(c.m_Owner, nested) : y as Coroutine;
             if (c.m_Wait is Coroutine child && child.m_Done) c.m_Wait = null;
         }
-        static Func<bool> ResumeAfter(float at) => () => Time.time >= at;
         static void Finish(Coroutine c)
         {
             c.m_Done = true;
             s_Coroutines.Remove(c);
             foreach (var waiting in s_Coroutines.Where(x => x.m_Wait == c).ToArray()) Step(waiting);
         }
-        static void StepCoroutines(Func<object, bool> ready)
+        // After Update: each coroutine not yet run this frame resumes once what it waits on is over.
+        static void StepCoroutines()
         {
             foreach (var c in s_Coroutines.ToArray())
-            {
-                if (c.m_Done || c.m_ResumeAt == Time.frameCount && c.m_Wait is not WaitForEndOfFrame) continue;
-                if (c.m_Wait is CustomYieldInstruction y ? !y.keepWaiting && ready(y) : ready(c.m_Wait)) Step(c);
-            }
+                if (!c.m_Done && c.m_SteppedFrame != Time.frameCount && (c.m_Wait == null || c.m_Wait is Func<bool> ready && ready())) Step(c);
         }
         internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
         {
@@ -303,23 +298,14 @@ namespace UnityStandIn
         }
 
         // ---- Instantiate ------------------------------------------------------------------------
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Transform parent)
         {
-            if (original is ScriptableObject so)
-            {
-                var copy = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);
-                CopyFields(so, copy, new Dictionary<Object, Object>());
-                copy.name = so.name + "(Clone)";
-                return copy;
-            }
             var source = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
             var root = CloneTree(source, map);
             root.name = source.name + "(Clone)";
             foreach (var pair in map.Where(p => p.Key is Component).ToArray()) CopyFields(pair.Key, pair.Value, map);
-            root.transform.SetParentInternal(parent, worldPositionStays);
-            if (position.HasValue) root.transform.position = position.Value;
-            if (rotation.HasValue) root.transform.rotation = rotation.Value;
+            root.transform.SetParentInternal(parent, false);
             root.SetActive(source.activeSelf);
             return map[original];
         }

@@ -22,10 +22,10 @@ namespace UnityEngine
             => s_Values ??= File.Exists(Host.PrefsPath)
                 ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Host.PrefsPath)) : new Dictionary<string, string>();
 
-        public static void SetString(string key, string value) { Values()[key] = value ?? ""; Save(); }
-        public static string GetString(string key, string defaultValue = "") => Values().TryGetValue(key, out var v) ? v : defaultValue;
+        public static void SetString(string key, string value) => Values()[key] = value;
+        public static string GetString(string key) => Values().TryGetValue(key, out var v) ? v : "";
         public static bool HasKey(string key) => Values().ContainsKey(key);
-        public static void DeleteKey(string key) { if (Values().Remove(key)) Save(); }
+        /// <summary>Writes the values to the file; until then a set value lives only in memory, as in Unity.</summary>
         public static void Save()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(Host.PrefsPath)));
@@ -39,18 +39,9 @@ namespace UnityEngine
         // which resolves only while that object lives.
         static readonly Dictionary<int, WeakReference<Object>> s_Referenced = new Dictionary<int, WeakReference<Object>>();
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint)
-            => obj == null ? "" : Write(obj).ToJsonString(new JsonSerializerOptions { WriteIndented = prettyPrint, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
+        public static string ToJson(object obj)
+            => obj == null ? "" : Write(obj).ToJsonString(new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
 
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-        public static object FromJson(string json, Type type)
-        {
-            if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException($"Cannot deserialize JSON to new instances of type '{type.Name}.'");
-            object obj = Activator.CreateInstance(type, true);
-            if (!string.IsNullOrEmpty(json)) obj = Read(JsonNode.Parse(json), obj);
-            return obj;
-        }
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));

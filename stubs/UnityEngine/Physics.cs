@@ -2,23 +2,20 @@
 // rigidbodies as markers of a physics body. Queries (Raycast, SphereCast) hit the non-trigger colliders
 // of the layer mask; CharacterController.Move lands on the top of a collider below. No solver.
 using System;
-using System.Linq;
 using UnityStandIn;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+    public enum QueryTriggerInteraction { Ignore }
 
-    public class Collider : Component
+    public abstract class Collider : Component
     {
-        public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>(true);
 
         // The collider as a box: world matrix, local centre and size.
-        internal virtual (Matrix4x4 toWorld, Vector3 center, Vector3 size) Box => (Matrix4x4.identity, Vector3.zero, Vector3.zero);
-        internal bool Live => enabled && !m_Destroyed && gameObject.activeInHierarchy;
+        internal abstract (Matrix4x4 toWorld, Vector3 center, Vector3 size) Box { get; }
+        internal bool Live => !m_Destroyed && gameObject.activeInHierarchy;
 
         /// <summary>Axis-aligned world bounds of the box's eight corners.</summary>
         internal (Vector3 min, Vector3 max) WorldBounds()
@@ -47,24 +44,23 @@ namespace UnityEngine
     public class CharacterController : Collider
     {
         public float height { get; set; } = 2f;
-        public float radius { get; set; } = 0.5f;
-        public Vector3 center { get; set; } = Vector3.zero;
         public bool isGrounded { get; private set; }
 
-        // The capsule stays upright whatever the rotation; its box is its world bounds.
+        // The capsule (Unity's default radius 0.5, centred on the object) stays upright whatever the
+        // rotation; its box is its world bounds.
         internal override (Matrix4x4, Vector3, Vector3) Box
         {
             get
             {
                 var s = transform.lossyScale;
-                float r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.z));
+                float r = 0.5f * Math.Max(Math.Abs(s.x), Math.Abs(s.z));
                 float h = Math.Max(height * Math.Abs(s.y), 2f * r);
-                return (Matrix4x4.identity, transform.TransformPoint(center), new Vector3(2f * r, h, 2f * r));
+                return (Matrix4x4.identity, transform.position, new Vector3(2f * r, h, 2f * r));
             }
         }
 
         /// <summary>Moves by motion; a downward move stops on the top of a non-trigger collider the capsule's foot passes.</summary>
-        public CollisionFlags Move(Vector3 motion)
+        public void Move(Vector3 motion)
         {
             var start = transform.position;
             var (min, max) = WorldBounds();
@@ -84,63 +80,53 @@ namespace UnityEngine
                 if (bestTop > float.MinValue) { motion.y = bestTop - foot; isGrounded = true; }
             }
             transform.position = start + motion;
-            return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
         }
     }
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
-        public Collider collider { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
+        public float distance { get; internal set; }
     }
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
+            => Cast(origin, 0f, direction, out hitInfo, maxDistance, layerMask);
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Cast(origin, 0f, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-
-        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Cast(origin, radius, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+        public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
+            => Cast(origin, radius, direction, out hitInfo, maxDistance, layerMask);
 
         // Sweeps a sphere (radius 0: a ray) against each collider's box grown by the radius, in the box's
-        // own space. Colliders the cast starts inside are not hit, as in Unity.
-        static bool Cast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction q)
+        // own space; triggers are skipped (Ignore). Colliders the cast starts inside are not hit, as in Unity.
+        static bool Cast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
             if (direction.sqrMagnitude == 0f) return false;
             var dir = direction.normalized;
             float best = maxDistance;
+            bool hit = false;
             foreach (Collider c in Host.FindAll(typeof(Collider), false))
             {
-                if (!c.Live || (layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && q == QueryTriggerInteraction.Ignore)) continue;
+                if (!c.Live || (layerMask & (1 << c.gameObject.layer)) == 0 || c.isTrigger) continue;
                 var (m, center, size) = c.Box;
                 var inv = m.inverse;
                 Vector3 o = inv.MultiplyPoint3x4(origin) - center, d = inv.MultiplyVector(dir), half = size * 0.5f;
                 float tNear = float.NegativeInfinity, tFar = float.PositiveInfinity;
-                int axis = 0;
                 for (int i = 0; i < 3; i++)
                 {
                     float oi = At(o, i), di = At(d, i), h = At(half, i) + radius / m.MultiplyVector(Axis(i)).magnitude;
                     if (Math.Abs(di) < 1e-9f) { if (Math.Abs(oi) > h) { tNear = float.PositiveInfinity; tFar = float.NegativeInfinity; break; } continue; }
                     float t1 = (-h - oi) / di, t2 = (h - oi) / di;
                     if (t1 > t2) (t1, t2) = (t2, t1);
-                    if (t1 > tNear) { tNear = t1; axis = i; }
+                    tNear = Math.Max(tNear, t1);
                     tFar = Math.Min(tFar, t2);
                 }
                 if (tNear < 0f || tNear > tFar || tNear > best) continue;
                 best = tNear;
-                var normal = m.MultiplyVector(Axis(axis) * (At(d, axis) > 0 ? -1f : 1f)).normalized;
-                hitInfo = new RaycastHit { collider = c, distance = tNear, normal = normal, point = origin + dir * tNear - normal * radius };
+                hitInfo.distance = tNear;
+                hit = true;
             }
-            return hitInfo.collider != null;
+            return hit;
         }
         static float At(Vector3 v, int i) => i == 0 ? v.x : i == 1 ? v.y : v.z;
         static Vector3 Axis(int i) => i == 0 ? Vector3.right : i == 1 ? Vector3.up : Vector3.forward;

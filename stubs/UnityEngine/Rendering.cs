@@ -12,11 +12,11 @@ using UnityStandIn;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
-    public enum LightType { Spot, Directional, Point, Area, Rectangle = 3, Disc }
+    public enum CameraClearFlags { SolidColor = 2 }
+    public enum DepthTextureMode { None }
+    public enum LightType { Directional = 1, Point }
     public enum LightShadows { None, Hard, Soft }
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+    public enum FogMode { Exponential = 2, ExponentialSquared }
 
     public sealed class Camera : Behaviour
     {
@@ -28,12 +28,12 @@ namespace UnityEngine
 
         public float depth { get; set; }
         public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-        public int cullingMask { get; set; } = -1;
-        public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
+        public float orthographicSize { get; set; }
+        public CameraClearFlags clearFlags { get; set; }
+        public Color backgroundColor { get; set; }
+        public int cullingMask { get; set; }
+        public bool allowHDR { get; set; }
+        public bool allowMSAA { get; set; }
         public DepthTextureMode depthTextureMode { get; set; }
         public RenderTexture targetTexture { get; set; }
     }
@@ -44,7 +44,7 @@ namespace UnityEngine
         public float intensity { get; set; } = 1f;
         public Color color { get; set; } = Color.white;
         public LightShadows shadows { get; set; }
-        public int shadowCustomResolution { get; set; } = -1;
+        public int shadowCustomResolution { get; set; }
     }
 
     public static class RenderSettings
@@ -87,7 +87,7 @@ namespace UnityEngine
 
         /// <summary>The shader of that name: one the host registered, or one shipped as a .shader file in the project.</summary>
         public static Shader Find(string name)
-            => name != null && (s_Registered.TryGetValue(name, out var s) || Shipped().TryGetValue(name, out s)) ? s : null;
+            => (s_Registered.TryGetValue(name, out var s) || Shipped().TryGetValue(name, out s)) ? s : null;
 
         // The .shader files under the folder that holds the solution, by the name each declares,
         // with the properties of its Properties block.
@@ -114,7 +114,7 @@ namespace UnityEngine
     /// <summary>Per-renderer shader values, also what a material keeps.</summary>
     public sealed class MaterialPropertyBlock
     {
-        internal readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
+        readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
         T Get<T>(string name) => m_Values.TryGetValue(name, out var v) && v is T t ? t : default;
         public void SetFloat(string name, float value) => m_Values[name] = value;
         public void SetColor(string name, Color value) => m_Values[name] = value;
@@ -122,13 +122,19 @@ namespace UnityEngine
         public float GetFloat(string name) => Get<float>(name);
         public Color GetColor(string name) => Get<Color>(name);
         public Texture GetTexture(string name) => Get<Texture>(name);
-        public void Clear() => m_Values.Clear();
+
+        // Replaces the other block's values with this one's.
+        internal void CopyTo(MaterialPropertyBlock other)
+        {
+            other.m_Values.Clear();
+            foreach (var kv in m_Values) other.m_Values[kv.Key] = kv.Value;
+        }
     }
 
     public class Material : Object
     {
         readonly MaterialPropertyBlock m_Values = new MaterialPropertyBlock();
-        public Shader shader { get; set; }
+        public Shader shader { get; }
         public Material(Shader shader)
         {
             if (shader is null) throw new ArgumentNullException(nameof(shader));
@@ -136,19 +142,16 @@ namespace UnityEngine
         }
 
         /// <summary>Whether the material's shader declares the property.</summary>
-        public bool HasProperty(string name) => shader != null && shader.m_Properties.Contains(name);
+        public bool HasProperty(string name) => shader.m_Properties.Contains(name);
         public void SetFloat(string name, float value) => m_Values.SetFloat(name, value);
         public float GetFloat(string name) => m_Values.GetFloat(name);
     }
 
-    [Serializable]
     public struct Bounds
     {
-        public Vector3 center, extents;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size => extents * 2f;
-        public Vector3 min => center - extents;
-        public Vector3 max => center + extents;
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+        public Vector3 center { get; }
+        public Vector3 size { get; }
     }
 
     public sealed class Mesh : Object
@@ -169,7 +172,7 @@ namespace UnityEngine
                 m_Triangles = (int[])value.Clone();
             }
         }
-        public Bounds bounds { get; set; }
+        public Bounds bounds { get; private set; }
 
         public void RecalculateBounds()
         {
@@ -189,53 +192,40 @@ namespace UnityEngine
         public Mesh sharedMesh { get; set; }
     }
 
-    public class Renderer : Component
+    public sealed class MeshRenderer : Component
     {
         readonly MaterialPropertyBlock m_Block = new MaterialPropertyBlock();
         public Material sharedMaterial { get; set; }
 
         /// <summary>Copies the renderer's per-renderer values into the block (its old values are cleared).</summary>
-        public void GetPropertyBlock(MaterialPropertyBlock properties)
-        {
-            properties.Clear();
-            foreach (var kv in m_Block.m_Values) properties.m_Values[kv.Key] = kv.Value;
-        }
-        /// <summary>Replaces the renderer's per-renderer values with the block's; null clears them.</summary>
-        public void SetPropertyBlock(MaterialPropertyBlock properties)
-        {
-            m_Block.Clear();
-            if (properties != null) foreach (var kv in properties.m_Values) m_Block.m_Values[kv.Key] = kv.Value;
-        }
+        public void GetPropertyBlock(MaterialPropertyBlock properties) => m_Block.CopyTo(properties);
+        /// <summary>Replaces the renderer's per-renderer values with the block's.</summary>
+        public void SetPropertyBlock(MaterialPropertyBlock properties) => properties.CopyTo(m_Block);
     }
-    public sealed class MeshRenderer : Renderer { }
 
-    public class Texture : Object
-    {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
+    public class Texture : Object { }
     public sealed class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
         static Texture2D s_White;
-        public static Texture2D whiteTexture => s_White ??= new Texture2D(4, 4) { name = "UnityWhite" };
+        public static Texture2D whiteTexture => s_White ??= new Texture2D(4, 4);
     }
     public sealed class RenderTexture : Texture
     {
         public bool useMipMap { get; set; }
-        public bool autoGenerateMips { get; set; } = true;
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+        public bool autoGenerateMips { get; set; }
+        public RenderTexture(int width, int height, int depth) { }
     }
     public sealed class Sprite : Object
     {
         /// <summary>The 9-slice borders: left, bottom, right, top.</summary>
-        public Vector4 border { get; internal set; }
+        public Vector4 border { get; }
     }
 }
 
 namespace UnityEngine.Rendering
 {
-    public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
+    public enum AmbientMode { Skybox, Flat = 3 }
 
     public abstract class RenderPipelineAsset : ScriptableObject { }
 
@@ -251,7 +241,8 @@ namespace UnityEngine.Rendering
     public static class RenderPipelineManager
     {
         public static event Action<ScriptableRenderContext, Camera> beginCameraRendering, endCameraRendering;
-        internal static void Render(Camera cam, bool begin) => (begin ? beginCameraRendering : endCameraRendering)?.Invoke(default, cam);
+        // A camera's render under the pipeline: begin, then end.
+        internal static void Render(Camera cam) { beginCameraRendering?.Invoke(default, cam); endCameraRendering?.Invoke(default, cam); }
         internal static void Reset() { beginCameraRendering = null; endCameraRendering = null; }
     }
 }

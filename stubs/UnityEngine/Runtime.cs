@@ -5,30 +5,28 @@ using UnityStandIn;
 
 namespace UnityEngine
 {
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Time
     {
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad => time;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime => 0.02f;
 
         internal static void ResetClock()
         {
-            deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
-            frameCount = 0; timeScale = 1f; fixedDeltaTime = 0.02f;
+            deltaTime = unscaledDeltaTime = time = 0f;
+            frameCount = 0; timeScale = 1f;
         }
         internal static void Advance(float dt)
         {
             frameCount++;
             unscaledDeltaTime = dt; deltaTime = dt * timeScale;
-            time += deltaTime; unscaledTime += dt; realtimeSinceStartup += dt;
+            time += deltaTime; realtimeSinceStartup += dt;
         }
     }
 
@@ -39,7 +37,6 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogException(Exception exception) => LogException(exception, null);
         public static void LogException(Exception exception, Object context)
             => Write(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}", exception.StackTrace);
@@ -58,19 +55,15 @@ namespace UnityEngine
         internal static void RaiseLog(string text, string stackTrace, LogType type) => logMessageReceived?.Invoke(text, stackTrace, type);
 
         public static bool isPlaying { get; internal set; }
-        public static bool isEditor => true;
         public static void Quit() => Host.QuitRequested = true;
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
     public static class SceneManager
     {
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        public static void LoadScene(string sceneName)
         {
             if (!Host.BuildScenes.Contains(sceneName))
             {

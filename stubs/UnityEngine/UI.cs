@@ -3,18 +3,17 @@
 // Nothing is drawn.
 using System;
 using System.Collections.Generic;
-using UnityEngine.UI;
 
 namespace UnityEngine
 {
-    /// <summary>The screen's size in pixels, set by the host (Host.SetScreenSize).</summary>
+    /// <summary>The player's screen, in pixels.</summary>
     public static class Screen
     {
-        public static int width { get; internal set; } = 1920;
-        public static int height { get; internal set; } = 1080;
+        public static int width => 1920;
+        public static int height => 1080;
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay }
 
     /// <summary>
     /// The local position holds the pivot's place; anchoredPosition is that place measured from the
@@ -115,35 +114,20 @@ namespace UnityEngine
     {
         static bool s_Driving;
         RenderMode m_RenderMode;
-        float m_ScaleFactor = 1f;
 
         public RenderMode renderMode { get => m_RenderMode; set { m_RenderMode = value; Drive(); } }
-        public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
-        public float planeDistance { get; set; } = 100f;
-        /// <summary>Set by hand, or by the CanvasScaler on the same object.</summary>
-        public float scaleFactor
-        {
-            get { var s = GetComponent<CanvasScaler>(); return s != null && s.enabled ? s.ComputeScale() : m_ScaleFactor; }
-            set { m_ScaleFactor = Mathf.Max(0.0001f, value); Drive(); }
-        }
-        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>(true) == null;
-        public Canvas rootCanvas
-        {
-            get { var c = this; for (var t = transform.parent; t != null; t = t.parent) if (t.GetComponent<Canvas>() is Canvas up) c = up; return c; }
-        }
 
-        /// <summary>A root screen-space canvas covers the screen: its rect is the screen's size over
-        /// the scale factor, centred on the screen's middle in world (pixel) units.</summary>
+        /// <summary>A root canvas (screen space overlay, the only mode here) covers the screen: its rect is
+        /// the screen's size, centred on the screen's middle in world (pixel) units, at scale 1.</summary>
         internal void Drive()
         {
-            if (s_Driving || m_RenderMode == RenderMode.WorldSpace || transform is not RectTransform rt || !isRootCanvas) return;
-            float s = scaleFactor;
-            var size = new Vector2(Screen.width / s, Screen.height / s);
+            bool isRoot = transform.parent == null || transform.parent.GetComponentInParent<Canvas>(true) == null;
+            if (s_Driving || transform is not RectTransform rt || !isRoot) return;
+            var size = new Vector2(Screen.width, Screen.height);
             var pos = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
             var half = new Vector2(0.5f, 0.5f);
             if (rt.anchorMin == Vector2.zero && rt.anchorMax == Vector2.zero && rt.pivot == half && rt.sizeDelta == size
-                && rt.position == pos && rt.rotation == Quaternion.identity && rt.lossyScale == Vector3.one * s) return;
+                && rt.position == pos && rt.rotation == Quaternion.identity && rt.lossyScale == Vector3.one) return;
             s_Driving = true;
             try
             {
@@ -151,7 +135,7 @@ namespace UnityEngine
                 {
                     rt.anchorMin = rt.anchorMax = Vector2.zero; rt.pivot = half; rt.sizeDelta = size;
                     var ps = rt.parent != null ? rt.parent.lossyScale : Vector3.one;
-                    rt.localScale = new Vector3(s / ps.x, s / ps.y, s / ps.z);
+                    rt.localScale = new Vector3(1f / ps.x, 1f / ps.y, 1f / ps.z);
                     rt.rotation = Quaternion.identity;
                     rt.position = pos;
                 }, default, false);
@@ -164,18 +148,11 @@ namespace UnityEngine
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
-        public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
-
-    public class Font : Object { }
 
     [RequireComponent(typeof(RectTransform)), DisallowMultipleComponent]
-    public sealed class CanvasRenderer : Component
-    {
-        public bool cull { get; set; }
-    }
+    public sealed class CanvasRenderer : Component { }
 }
 
 namespace UnityEngine.UI
@@ -185,44 +162,29 @@ namespace UnityEngine.UI
     {
         [SerializeField] Color m_Color = Color.white;
         [SerializeField] bool m_RaycastTarget = true;
-        public virtual Color color { get => m_Color; set => m_Color = value; }
-        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
-        public RectTransform rectTransform => transform as RectTransform;
-        public Canvas canvas => GetComponentInParent<Canvas>(true);
+        public Color color { get => m_Color; set => m_Color = value; }
+        public bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
     }
 
-    public abstract class MaskableGraphic : Graphic
+    public class Image : Graphic
     {
-        public bool maskable { get; set; } = true;
-    }
-
-    public class Image : MaskableGraphic
-    {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple, Sliced }
         [SerializeField] Sprite m_Sprite;
         [SerializeField] Type m_Type;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Type type { get => m_Type; set => m_Type = value; }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         [SerializeField] Texture m_Texture;
-        [SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
         public Texture texture { get => m_Texture; set => m_Texture = value; }
-        public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] string m_Text = "";
-        [SerializeField] Font m_Font;
-        [SerializeField] int m_FontSize = 14;
-        [SerializeField] TextAnchor m_Alignment;
-        public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public Font font { get => m_Font; set => m_Font = value; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
-        public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
+        public string text { get => m_Text; set => m_Text = value ?? ""; }
     }
 
     [RequireComponent(typeof(RectTransform)), DisallowMultipleComponent]
@@ -230,41 +192,12 @@ namespace UnityEngine.UI
     {
         [SerializeField] bool m_ShowMaskGraphic = true;
         public bool showMaskGraphic { get => m_ShowMaskGraphic; set => m_ShowMaskGraphic = value; }
-        public RectTransform rectTransform => transform as RectTransform;
-        public Graphic graphic => GetComponent<Graphic>();
     }
 
     [RequireComponent(typeof(Canvas)), DisallowMultipleComponent]
-    public class GraphicRaycaster : MonoBehaviour
-    {
-        public bool ignoreReversedGraphics { get; set; } = true;
-    }
+    public class GraphicRaycaster : MonoBehaviour { }
 
-    /// <summary>Sets the canvas's scale factor from the screen's size.</summary>
+    /// <summary>Left at its default (constant pixel size, scale 1), which the canvas keeps.</summary>
     [RequireComponent(typeof(Canvas)), DisallowMultipleComponent]
-    public class CanvasScaler : MonoBehaviour
-    {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-
-        public ScaleMode uiScaleMode = ScaleMode.ConstantPixelSize;
-        public float scaleFactor = 1f;
-        public Vector2 referenceResolution = new Vector2(800f, 600f);
-        public ScreenMatchMode screenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
-        [Range(0f, 1f)] public float matchWidthOrHeight;
-        public float referencePixelsPerUnit = 100f;
-
-        internal float ComputeScale()
-        {
-            if (uiScaleMode != ScaleMode.ScaleWithScreenSize) return Mathf.Max(0.0001f, scaleFactor);
-            float w = Screen.width / referenceResolution.x, h = Screen.height / referenceResolution.y;
-            switch (screenMatchMode)
-            {
-                case ScreenMatchMode.Expand: return Mathf.Min(w, h);
-                case ScreenMatchMode.Shrink: return Mathf.Max(w, h);
-                // Blended in log space, so matching halfway between x2 and x0.5 gives x1.
-                default: return MathF.Pow(2f, Mathf.Lerp(MathF.Log2(w), MathF.Log2(h), matchWidthOrHeight));
-            }
-        }
-    }
+    public class CanvasScaler : MonoBehaviour { }
 }

@@ -62,9 +62,10 @@ namespace LanroBex.Tests
             cycle.day = 30; Host.Frame();
             Assert.Equal(rot31, sun.transform.rotation);
 
+            var today = DateTime.Now;
             cycle.useSystemDate = true; Host.Frame();
             var rotNow = sun.transform.rotation;
-            cycle.useSystemDate = false; (cycle.year, cycle.month, cycle.day) = (DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
+            cycle.useSystemDate = false; (cycle.year, cycle.month, cycle.day) = (today.Year, today.Month, today.Day);
             Host.Frame();
             Assert.Equal(rotNow, sun.transform.rotation);
         }
@@ -158,9 +159,10 @@ namespace LanroBex.Tests
             cycle.SetParis();
             Assert.Equal((48.8566f, 2.3522f), (cycle.latitude, cycle.longitude));
 
-            cycle.SetToSystemNow();
             var now = DateTime.Now;
-            Near(now.Hour + now.Minute / 60f + now.Second / 3600f, cycle.timeOfDayHours, 0.02f);
+            cycle.SetToSystemNow();
+            float hours = now.Hour + now.Minute / 60f + now.Second / 3600f;
+            Near(0f, (cycle.timeOfDayHours - hours + 36f) % 24f - 12f, 0.02f);   // across midnight too
         }
 
         [Fact]

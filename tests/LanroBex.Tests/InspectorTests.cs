@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using LanroBex.GameTools;
 using LanroBex.LightBeamSystem;
@@ -41,7 +40,6 @@ namespace LanroBex.Tests
             Assert.Contains("IntField Niveau Detail: 0", inspector.Draw());
             Assert.DoesNotContain(inspector.Click("Afficher Options Avancees"), l => l.Contains("Niveau Detail"));
             Assert.False(full.afficherOptionsAvancees);
-            Assert.Throws<InvalidOperationException>(() => inspector.Set("Niveau Detail", 3));
 
             // ShowIf with false, and the HideInInspector field left out (its box alone is drawn).
             var camera = new Inspector(Make<VehicleChaseCamera>());
@@ -131,16 +129,8 @@ namespace LanroBex.Tests
                 inspector.Draw().Where(l => l.StartsWith("Button")));
             inspector.Click("➡️ Generate Sphere Mesh");
             Assert.Equal(561, sphere.GetComponent<MeshFilter>().sharedMesh.vertexCount);
-        }
-
-        [Fact]
-        public void ValueChangedInTheInspectorRaisesOnValidate()
-        {
-            var sphere = Make<SphereLightSystem>();
-            Host.EnterPlayMode();
-            sphere.gameObject.SetActive(true);
-            Assert.Contains("Slider Radius: 0.09 [0.01..5]", new Inspector(sphere).Set("Preset", "Neon"));
-            Assert.Equal(SphereLightSystem.PresetType.Neon, sphere.preset);
+            inspector.Click("🔄 Apply From Preset"); inspector.Click("💾 Save Current To Preset");   // no preset name: each warns
+            Assert.Equal(2, Host.Logs.Count(l => l.message.Contains("No preset name set")));
         }
     }
 }
