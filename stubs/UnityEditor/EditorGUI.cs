@@ -30,8 +30,7 @@ namespace UnityEditor
         public static Texture2D FindTexture(string name)
         {
             if (s_Icons.TryGetValue(name, out var t)) return t;
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "LanroBex.sln"))) dir = dir.Parent;
+            var dir = Host.ProjectFolder();
             var file = dir?.GetDirectories("Editor Default Resources").FirstOrDefault()?.GetFiles("*.png")
                 .FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f.Name), name, StringComparison.OrdinalIgnoreCase));
             return file == null ? null : s_Icons[name] = new Texture2D(1, 1) { name = Path.GetFileNameWithoutExtension(file.Name) };

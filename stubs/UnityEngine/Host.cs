@@ -56,6 +56,14 @@ namespace UnityStandIn
 
         public static void AddTag(string tag) => tags.Add(tag);
 
+        /// <summary>The project's folder (the one holding the solution), where its shipped assets lie; null when not found.</summary>
+        internal static System.IO.DirectoryInfo ProjectFolder()
+        {
+            var dir = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
+            while (dir != null && !System.IO.File.Exists(System.IO.Path.Combine(dir.FullName, "LanroBex.sln"))) dir = dir.Parent;
+            return dir;
+        }
+
         /// <summary>Enters play mode: every component wakes anew (Awake, OnEnable; Start before its first Update).</summary>
         public static void EnterPlayMode()
         {

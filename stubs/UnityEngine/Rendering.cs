@@ -95,8 +95,7 @@ namespace UnityEngine
         {
             if (s_Shipped != null) return s_Shipped;
             s_Shipped = new Dictionary<string, Shader>();
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "LanroBex.sln"))) dir = dir.Parent;
+            var dir = Host.ProjectFolder();
             if (dir == null) return s_Shipped;
             foreach (var file in Directory.EnumerateFiles(dir.FullName, "*.shader", SearchOption.AllDirectories))
             {
