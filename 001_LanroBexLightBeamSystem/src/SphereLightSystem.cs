@@ -153,11 +153,6 @@ namespace LanroBex.LightBeamSystem
         [ButtonAttribute("🔄 Apply From Preset")]
         public void ApplyFromPreset()
         {
-            if (string.IsNullOrEmpty(selectedPresetName))
-            {
-                Debug.LogWarning("[SphereLightSystem] No preset name set.");
-                return;
-            }
             string key = "SphereLightSystem.Preset." + selectedPresetName;
             if (!PlayerPrefs.HasKey(key))
             {
@@ -170,11 +165,6 @@ namespace LanroBex.LightBeamSystem
         [ButtonAttribute("💾 Save Current To Preset")]
         public void SaveToPreset()
         {
-            if (string.IsNullOrEmpty(selectedPresetName))
-            {
-                Debug.LogWarning("[SphereLightSystem] No preset name set.");
-                return;
-            }
             PlayerPrefs.SetString("SphereLightSystem.Preset." + selectedPresetName, JsonUtility.ToJson(this));
             PlayerPrefs.Save();
             Debug.Log($"[SphereLightSystem] Saved current settings to preset '{selectedPresetName}'.");

@@ -12,7 +12,6 @@ namespace UnityStandIn
         public static readonly List<(AudioSource source, AudioClip clip, float volumeScale)> OneShots = new List<(AudioSource, AudioClip, float)>();
 
         static partial void AudioReset() { s_Sounding.Clear(); OneShots.Clear(); }
-        // Audio runs on real time: timeScale does not slow it.
         static partial void AudioStep()
         {
             foreach (var s in s_Sounding.ToArray())

@@ -250,7 +250,7 @@ namespace UnityStandIn
         internal static void QueueDestroy(Object obj) => s_DestroyQueue.Add(obj);
 
         /// <summary>Calls a message method by name on the target, whatever its access, as Unity does.</summary>
-        public static object Send(Object target, string message, params object[] args)
+        internal static object Send(Object target, string message, params object[] args)
         {
             var type = target.GetType();
             if (!s_Methods.TryGetValue((type, message, args.Length), out var m))

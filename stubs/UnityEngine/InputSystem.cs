@@ -86,5 +86,5 @@ namespace UnityEngine.InputSystem
 
 namespace UnityEngine.InputSystem.LowLevel
 {
-    public enum MouseButton { Left, Right }
+    public enum MouseButton { Right = 1 }
 }

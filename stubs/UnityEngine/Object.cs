@@ -8,7 +8,7 @@ using UnityStandIn;
 namespace UnityEngine
 {
     public enum FindObjectsInactive { Exclude, Include }
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsSortMode { None }
 
     public class UnityException : Exception { public UnityException(string message) : base(message) { } }
 

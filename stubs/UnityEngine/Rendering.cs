@@ -148,8 +148,7 @@ namespace UnityEngine
 
     public struct Bounds
     {
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-        public Vector3 center { get; }
+        public Bounds(Vector3 center, Vector3 size) { this.size = size; }
         public Vector3 size { get; }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Time, Debug, Application and SceneManager: the clock of the frames the host
-// plays, logs raised through Application.logMessageReceived, quit and scene loads recorded.
+// plays, logs kept in Host.Logs, quit and scene loads recorded.
 using System;
 using UnityStandIn;
 
@@ -14,18 +14,17 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime => 0.02f;
 
         internal static void ResetClock()
         {
             deltaTime = unscaledDeltaTime = time = 0f;
-            frameCount = 0; timeScale = 1f;
+            frameCount = 0;
         }
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt; deltaTime = dt * timeScale;
+            unscaledDeltaTime = deltaTime = dt;
             time += deltaTime; realtimeSinceStartup += dt;
         }
     }
@@ -39,21 +38,15 @@ namespace UnityEngine
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogException(Exception exception) => LogException(exception, null);
         public static void LogException(Exception exception, Object context)
-            => Write(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}", exception.StackTrace);
-        static void Write(LogType type, object message, string stackTrace = "")
+            => Write(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}");
+        static void Write(LogType type, object message)
         {
-            string text = message?.ToString() ?? "Null";
-            Host.Logs.Add((type, text));
-            Application.RaiseLog(text, stackTrace, type);
+            Host.Logs.Add((type, message?.ToString() ?? "Null"));
         }
     }
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-        public static event LogCallback logMessageReceived;
-        internal static void RaiseLog(string text, string stackTrace, LogType type) => logMessageReceived?.Invoke(text, stackTrace, type);
-
         public static bool isPlaying { get; internal set; }
         public static void Quit() => Host.QuitRequested = true;
     }

@@ -127,7 +127,7 @@ namespace UnityEngine
             var pos = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
             var half = new Vector2(0.5f, 0.5f);
             if (rt.anchorMin == Vector2.zero && rt.anchorMax == Vector2.zero && rt.pivot == half && rt.sizeDelta == size
-                && rt.position == pos && rt.rotation == Quaternion.identity && rt.lossyScale == Vector3.one) return;
+                && rt.position == pos && rt.rotation.Equals(Quaternion.identity) && rt.lossyScale == Vector3.one) return;
             s_Driving = true;
             try
             {

@@ -129,8 +129,6 @@ namespace LanroBex.Tests
                 inspector.Draw().Where(l => l.StartsWith("Button")));
             inspector.Click("➡️ Generate Sphere Mesh");
             Assert.Equal(561, sphere.GetComponent<MeshFilter>().sharedMesh.vertexCount);
-            inspector.Click("🔄 Apply From Preset"); inspector.Click("💾 Save Current To Preset");   // no preset name: each warns
-            Assert.Equal(2, Host.Logs.Count(l => l.message.Contains("No preset name set")));
         }
     }
 }

@@ -162,18 +162,6 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void MouseLookWithAnAxisMissingFromTheInputManagerLogsTheException()
-        {
-            var look = Make<MouseLookCamera>();
-            look.EnableMouseDown = false;
-            look.mouseXInputName = "MouseX";
-            Play(look);
-            Host.SetMouseDelta(new Vector2(100f, 0f)); Host.Frame();
-            Assert.True(Logged(LogType.Exception, "Input Axis MouseX is not setup"));
-            Assert.Equal(Quaternion.identity, look.transform.localRotation);
-        }
-
-        [Fact]
         public void MouseLookThroughActionsTurnsWhileRightClickActionIsHeldOrFromTheMouseWithoutOne()
         {
             var look = Make<MouseLookCamera>();

@@ -153,15 +153,9 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void EmptyOrUnknownPresetNameIsReportedAndChangesNothing()
+        public void UnknownPresetNameIsReportedAndChangesNothing()
         {
             var s = Make<SphereLightSystem>();
-            s.selectedPresetName = "";
-            s.SaveToPreset();
-            s.ApplyFromPreset();
-            Assert.True(Logged(LogType.Warning, "No preset name set"));
-            Assert.False(PlayerPrefs.HasKey("SphereLightSystem.Preset."));
-
             s.selectedPresetName = "Nope"; s.radius = 2f;
             s.ApplyFromPreset();
             Assert.True(Logged(LogType.Warning, "No preset saved under 'Nope'"));

@@ -15,7 +15,7 @@ namespace LanroBex.Tests
         public UrpTests()
         {
             // As in a URP project: both URP assemblies loaded, the pipeline asset set in the graphics settings.
-            Assert.NotNull(typeof(Volume).Assembly);
+            System.Reflection.Assembly.Load("Unity.RenderPipelines.Core.Runtime");
             GraphicsSettings.defaultRenderPipeline = ScriptableObject.CreateInstance<UniversalRenderPipelineAsset>();
         }
 
