@@ -298,8 +298,7 @@ namespace LanroBex.GameTools
 
             // --- Movement calculation ---
             float currentSpeed = isRunning ? runSpeed : speed;
-            // Diagonal input is not normalized, so keyboard diagonals move about 1.41 times faster
-            // than straight movement.
+            moveInput = Vector2.ClampMagnitude(moveInput, 1f);
             Vector3 move = transform.right * moveInput.x + transform.forward * moveInput.y;
             Vector3 finalMove = move * currentSpeed;
             // Vertical velocity replaces the y of the horizontal move, so speed settings never

@@ -255,7 +255,7 @@ namespace LanroBex.GameTools
                     RenderSettings.fog = true;
                     RenderSettings.fogDensity = dFinal;
                     if (ShouldLerpTint())
-                        RenderSettings.fogColor = GetCurrentTint();
+                        RenderSettings.fogColor = Color.Lerp(startTint, endTint, u);
                 }
 
                 t += Time.deltaTime / dur;
@@ -297,14 +297,13 @@ namespace LanroBex.GameTools
                     ? (_cachedOutdoorTint.a > 0f ? _cachedOutdoorTint : GetCurrentTint())
                     : (indoorTint.a > 0f ? indoorTint : GetCurrentTint());
                 SetTint(tint);
+                if (affectRenderSettingsFallback) RenderSettings.fogColor = tint;
             }
 
             if (affectRenderSettingsFallback)
             {
                 RenderSettings.fog = true;
                 RenderSettings.fogDensity = target;
-                if (ShouldLerpTint())
-                    RenderSettings.fogColor = GetCurrentTint();
             }
         }
 

@@ -186,18 +186,18 @@ namespace LanroBex.GameTools
             // Initialize clock from current slider
             _simSeconds = Mathf.Repeat(timeOfDayHours, 24f) * 3600.0;
 
-            // First pass to populate UI/lighting immediately (works in edit & play)
-            ApplySunImmediate();
-
-            // Prime previous clock values for Unity events
+            // Prime previous clock values and the day state for Unity events
             GetVisibleClock(out var h, out var m);
             _prevHour = h;
             _prevMinute = m;
+            EvaluateElevation01(out var elev);
+            _isDay = elev >= daylightElevationThreshold;
+
+            // First pass to populate UI/lighting immediately (works in edit & play)
+            ApplySunImmediate();
 
             if (fireEventsOnStart)
             {
-                EvaluateElevation01(out var elev);
-                _isDay = elev >= daylightElevationThreshold;
                 EmitDayNightEvent(_isDay);
                 EmitClockEventsNow();
             }

@@ -115,16 +115,13 @@ namespace LanroBex.GameTools
         {
             if (!useNewInputSystem)
             {
-                // A key down both raises onKeyDownEvent and goes through HandleKeyPress. Without
-                // toggle, the GetKey branch below also fires onKeypressEvent in the same frame, so
-                // the held event runs twice on that first frame.
                 if (Input.GetKeyDown(key))
                 {
                     if (showDebugLogs)
                         Debug.Log($"[KeysEvent] KeyDown detected: {key}");
 
                     onKeyDownEvent.Invoke();
-                    HandleKeyPress();
+                    if (useToggle) HandleKeyPress();
                 }
 
                 // In toggle mode, key up and the per-frame held events are skipped and only the

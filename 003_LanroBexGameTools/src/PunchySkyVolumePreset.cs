@@ -74,6 +74,7 @@ namespace LanroBex.GameTools
         /// <summary>
         /// RenderSettings fog is applied first, so the early returns still leave Built-in fog set.
         /// </summary>
+        [ContextMenu("Apply Now")]
         public void ApplyNow()
         {
             Debug.Log("[PunchySkyPreset] ApplyNow clicked.");
@@ -148,17 +149,6 @@ namespace LanroBex.GameTools
                 OverrideParam(c, "end", fogEnd);
             });
 
-            // Reached only on the URP path. The Built-in path returns before this block.
-            if (forceSkyboxAmbient)
-            {
-                RenderSettings.ambientMode = AmbientMode.Skybox;
-                RenderSettings.ambientIntensity = ambientIntensity;
-                RenderSettings.reflectionIntensity = reflectionIntensity;
-                // Recomputes ambient lighting so the new mode and intensity show without a
-                // lightmap bake.
-                DynamicGI.UpdateEnvironment();
-            }
-
             Debug.Log("[PunchySkyPreset] Punchy preset applied ✅");
             CheckCameraPostProcess();
         }
@@ -172,12 +162,23 @@ namespace LanroBex.GameTools
             return rp != null && rp.GetType().Name.Contains("UniversalRenderPipelineAsset");
         }
 
-        static void ApplyRenderSettingsFogAndAmbient()
+        void ApplyRenderSettingsFogAndAmbient()
         {
             RenderSettings.fog = true;
             RenderSettings.fogMode = FogMode.Exponential;
+            RenderSettings.fogColor = fogColor;
             // An existing positive density is kept; only zero or negative is replaced with 0.02.
             if (RenderSettings.fogDensity <= 0f) RenderSettings.fogDensity = 0.02f;
+
+            if (forceSkyboxAmbient)
+            {
+                RenderSettings.ambientMode = AmbientMode.Skybox;
+                RenderSettings.ambientIntensity = ambientIntensity;
+                RenderSettings.reflectionIntensity = reflectionIntensity;
+                // Recomputes ambient lighting so the new mode and intensity show without a
+                // lightmap bake.
+                DynamicGI.UpdateEnvironment();
+            }
         }
 
         static System.Type FindType(string fullName)

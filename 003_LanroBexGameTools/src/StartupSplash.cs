@@ -126,9 +126,7 @@ namespace LanroBex.GameTools
             // Music fade out
             if (introMusic != null && fadeOutMusic)
             {
-                // Music fades without being awaited, so the scene load or object enable below
-                // happens in the same frame as its start.
-                StartCoroutine(FadeOutMusic());
+                yield return StartCoroutine(FadeOutMusic());
             }
 
             OnSplashFinished();

@@ -165,14 +165,13 @@ namespace LanroBex.GameTools
 
         void OnMinuteChanged(int hour, int minute) { RedrawNow(); }
 
-        /// <summary>
-        /// The cycle's formatted string is used as given, so use24hClock has no effect on this
-        /// path.
-        /// </summary>
         void OnFormattedTime(string formatted)
         {
             if (displayMode == DisplayMode.VisibleFromCycle && targetText != null)
-                targetText.text = prefix + formatted + suffix;
+            {
+                cycle.GetVisibleClock(out int vh, out int vm);
+                targetText.text = prefix + Format(vh, vm, use24hClock) + suffix;
+            }
         }
 
 

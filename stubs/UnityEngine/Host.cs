@@ -117,6 +117,11 @@ namespace UnityStandIn
         /// <summary>The editor's notice that a value changed in the inspector.</summary>
         public static void Validate(Object target) => Send(target, "OnValidate");
 
+        /// <summary>Picks an item of the component's context menu (the methods marked [ContextMenu]).</summary>
+        public static void ContextMenu(Object target, string item)
+            => Send(target, target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .First(m => m.GetCustomAttribute<UnityEngine.ContextMenu>()?.menuItem == item).Name);
+
         /// <summary>The scene view's gizmo pass, disabled scripts included: OnDrawGizmos for all, OnDrawGizmosSelected under the selection.</summary>
         public static void DrawGizmos(GameObject selected = null)
         {

@@ -14,6 +14,7 @@ namespace UnityEngine
         public static Vector2 one => new Vector2(1f, 1f);
         public float sqrMagnitude => x * x + y * y;
         public float magnitude => (float)Math.Sqrt(sqrMagnitude);
+        public static Vector2 ClampMagnitude(Vector2 v, float max) { float m = v.magnitude; return m > max ? new Vector2(v.x * max / m, v.y * max / m) : v; }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);

@@ -75,14 +75,14 @@ namespace LanroBex.Tests
         {
             var cycle = Cycle(6.975f, out _);                       // 06:58:30
             cycle.dayLengthSeconds = 1440f;                         // one game minute per second
-            var hours = new List<int>(); var texts = new List<string>(); var days = 0;
+            var hours = new List<int>(); var minutes = new List<int>(); var texts = new List<string>(); var days = 0;
             cycle.onHourChanged.AddListener(hours.Add);
+            cycle.onMinuteChanged.AddListener((h, m) => minutes.Add(h * 100 + m));
             cycle.onFormattedTime.AddListener(texts.Add);
             cycle.onDayBegan.AddListener(() => days++);
             Host.EnterPlayMode();
             cycle.gameObject.SetActive(true);
-            // At enable the first apply raises them and fireEventsOnStart raises them again.
-            Assert.Equal(new[] { 6, 6 }, hours); Assert.Equal(2, days);
+            Assert.Equal(new[] { 6 }, hours); Assert.Equal(1, days); // once, by fireEventsOnStart
 
             Host.Frames(2, 1f);
             Assert.Equal(7.008f, cycle.timeOfDayHours, 0.001f);     // two game minutes later
@@ -92,9 +92,14 @@ namespace LanroBex.Tests
             cycle.lockSliderInPlay = true;                          // the slider rules again
             cycle.timeOfDayHours = 25.5f;                           // past 24: wraps to 01:30
             Host.Frames(2, 1f);
-            Assert.Equal(new[] { "06:58", "06:58", "06:59", "07:00", "7:01 AM", "1:30 AM" }, texts);
-            Assert.Equal(new[] { 6, 6, 7, 1 }, hours);
+            Assert.Equal(new[] { "06:58", "06:59", "07:00", "7:01 AM", "1:30 AM" }, texts);
+            Assert.Equal(new[] { 658, 659, 700, 701, 130 }, minutes);
+            Assert.Equal(new[] { 6, 7, 1 }, hours);
             Assert.Equal(25.5f, cycle.timeOfDayHours);
+
+            cycle.enabled = false; cycle.fireEventsOnStart = false; cycle.timeOfDayHours = 12f;
+            cycle.enabled = true;                                   // off: enabling raises nothing
+            Assert.Equal((3, 5, 1), (hours.Count, texts.Count, days));
         }
 
         [Fact]
@@ -207,6 +212,10 @@ namespace LanroBex.Tests
 
             hud.use24hClock = false; hud.ForceRefreshNow();
             Assert.Equal("LT 1:30 PM h", text.text);
+            (cycle.runSimulatedClock, cycle.dayLengthSeconds) = (true, 1440f);
+            Host.Frame(1f);                                         // the running clock (24h) keeps the HUD's 12h
+            Assert.Equal("LT 1:31 PM h", text.text);
+            cycle.runSimulatedClock = false;
             hud.displayMode = SunClockHUDGeo.DisplayMode.RawSliderHour;
             cycle.timeOfDayHours = 25.75f;                          // the raw slider, before the cycle follows
             hud.ForceRefreshNow();

@@ -196,13 +196,13 @@ namespace LanroBex.Tests
             Assert.InRange(held.Last().t - held.First().t, 1f, 1.25f);
             Assert.Contains(log, l => l.text == "World" && l.alpha == 1);
             Assert.Contains(log, l => l.alpha > 0 && l.alpha < 1);
-            // The sequence lasts fades and holds: logo 0.5, Hello 2, World 1.5, logo 0.5 = 4.5 s.
-            Assert.InRange(loadedAt, 4.5f, 5f);
+            // The sequence lasts fades and holds: logo 0.5, Hello 2, World 1.5, logo 0.5, music 1 = 5.5 s.
+            Assert.InRange(loadedAt, 5.5f, 6f);
             Assert.Equal(new[] { "Menu" }, Host.LoadedScenes);
             Assert.Equal(0f, log.Last().logo);
-            Assert.Equal(0.8f, log.First(l => l.t < loadedAt).vol);
-            Assert.Contains(log, l => l.t > loadedAt && l.vol > 0 && l.vol < 0.8f);
-            Assert.Equal((0f, false), (log.Last().vol, log.Last().playing));
+            Assert.Equal(0.8f, log.First().vol);
+            Assert.Contains(log, l => l.t < loadedAt && l.vol > 0 && l.vol < 0.8f);
+            Assert.Equal((0f, false), (log.First(l => l.t == loadedAt).vol, log.First(l => l.t == loadedAt).playing));
             Assert.True(b.objectToEnableAfterSplash.activeSelf);
         }
 

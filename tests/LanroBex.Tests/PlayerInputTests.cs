@@ -49,14 +49,14 @@ namespace LanroBex.Tests
             Assert.False(Cursor.visible);
             Assert.True(cc.isGrounded);
 
-            // W and D together: 5 m/s on each axis (diagonals are not normalised); the head bobs meanwhile.
+            // W and D together: 5 m/s along the diagonal, no faster; the head bobs meanwhile.
             Host.Press(KeyCode.W); Host.Press(KeyCode.D);
             Host.PlayFor(0.5f);
             Assert.NotEqual(new Vector3(0f, 1.6f, 0f), fps.cameraPivot.localPosition);
             float roll = Mathf.DeltaAngle(0f, fps.cameraPivot.localEulerAngles.z);
             Assert.True(roll != 0f && Mathf.Abs(roll) <= fps.headBobRollAmplitude, $"roll {roll}");
             Host.PlayFor(0.5f);
-            Near(new Vector3(5f, 1f, 5f), fps.transform.position);
+            Near(new Vector3(3.54f, 1f, 3.54f), fps.transform.position);
             Host.Release(KeyCode.W); Host.Release(KeyCode.D);
             Host.PlayFor(1f);
             Near(new Vector3(0f, 1.6f, 0f), fps.cameraPivot.localPosition, 0.01f);
@@ -64,7 +64,7 @@ namespace LanroBex.Tests
             Host.Press(KeyCode.W); Host.Press(KeyCode.LeftShift);
             Host.PlayFor(0.5f);
             Host.Release(KeyCode.W); Host.Release(KeyCode.LeftShift);
-            Near(9f, fps.transform.position.z);
+            Near(7.54f, fps.transform.position.z);
 
             // Jump, try again in the air (ignored), land back on the floor by the time one jump lasts.
             Tap(KeyCode.Space);
@@ -315,10 +315,9 @@ namespace LanroBex.Tests
             var log = new List<string>();
             var keys = Keys(log);
             Play(keys);
-            // The first frame fires "held" twice: once through the key-down path, once as held.
             Host.Press(KeyCode.Space); Host.Frames(2);
             Host.Release(KeyCode.Space); Host.Frames(2);
-            Assert.Equal(new[] { "down", "held", "held", "held", "up" }, log);
+            Assert.Equal(new[] { "down", "held", "held", "up" }, log);  // one "held" a frame
 
             log.Clear();
             keys.useToggle = true;

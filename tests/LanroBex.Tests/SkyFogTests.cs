@@ -102,9 +102,11 @@ namespace LanroBex.Tests
         public void J19_PunchySkyOnBuiltInTurnsOnExponentialFog()
         {
             var preset = Make<PunchySkyVolumePreset>();
-            RenderSettings.fogDensity = 0.05f;
-            preset.ApplyNow();
-            Assert.Equal((true, FogMode.Exponential, 0.05f), (RenderSettings.fog, RenderSettings.fogMode, RenderSettings.fogDensity));
+            (preset.fogColor, preset.ambientIntensity, preset.reflectionIntensity) = (Color.red, 1.3f, 0.6f);
+            (RenderSettings.fogDensity, RenderSettings.ambientMode) = (0.05f, UnityEngine.Rendering.AmbientMode.Flat);
+            Host.ContextMenu(preset, "Apply Now");
+            Assert.Equal((true, FogMode.Exponential, 0.05f, Color.red), (RenderSettings.fog, RenderSettings.fogMode, RenderSettings.fogDensity, RenderSettings.fogColor));
+            Assert.Equal((UnityEngine.Rendering.AmbientMode.Skybox, 1.3f, 0.6f), (RenderSettings.ambientMode, RenderSettings.ambientIntensity, RenderSettings.reflectionIntensity));
             Assert.True(Logged(LogType.Log, "URP not detected"));
             Assert.Null(preset.targetVolume);
 
@@ -168,7 +170,9 @@ namespace LanroBex.Tests
 
             float Density(float x) { player.position = new Vector3(x, 0f, 0f); Host.Frame(0.25f); return RenderSettings.fogDensity; }
             Assert.Equal(0.03f, Density(0f));                               // both colliders in: one fade starts
-            Assert.Equal(new[] { 0.026875f, 0.02f, 0.013125f, 0.01f }, new[] { Density(0f), Density(0f), Density(0f), Density(0f) }
+            Assert.Equal(new[] { 0.026875f, 0.02f }, new[] { Density(0f), Density(0f) }.Select(d => (float)System.Math.Round(d, 6)));
+            Assert.Equal(0.65f, RenderSettings.fogColor.r, 4);             // the tint blends halfway too
+            Assert.Equal(new[] { 0.013125f, 0.01f }, new[] { Density(0f), Density(0f) }
                 .Select(d => (float)System.Math.Round(d, 6)));              // along the ease-in-out curve
             Assert.Equal(fader.indoorTint, RenderSettings.fogColor);
             Assert.Equal(0.01f, Density(4.2f));                             // the feet are still in: still inside
@@ -183,9 +187,9 @@ namespace LanroBex.Tests
             Assert.Equal(0.01f * 0.7f, RenderSettings.fogDensity, 5);       // factor lerps 0.25..1 by 1.8 / 3
 
             Density(10f);
-            RenderSettings.fogDensity = 0.2f;
+            (RenderSettings.fogDensity, RenderSettings.fogColor) = (0.2f, new Color(0f, 0f, 0f, 1f));
             fader.enabled = false;                                          // outside: outdoor at once
-            Assert.Equal((true, 0.03f), (RenderSettings.fog, RenderSettings.fogDensity));
+            Assert.Equal((true, 0.03f, new Color(0.8f, 0.9f, 1f, 1f)), (RenderSettings.fog, RenderSettings.fogDensity, RenderSettings.fogColor));
 
             Host.DrawGizmos(fader.gameObject);                              // drawn for a disabled script too
             Assert.Equal(new[] { "Cube", "WireCube", "Line", "Line", "Line" }, Drawn());
