@@ -137,7 +137,9 @@ namespace LanroBex.EditorTools {
             foreach (var m in Members<MethodInfo>(t => t.GetMethods(Declared))) {
                 var parameters = m.GetParameters();
                 if (m.GetCustomAttribute<ButtonAttribute>() is ButtonAttribute button && parameters.Length == 0) {
-                    if (GUILayout.Button(button.Label ?? button.MethodName)) m.Invoke(target, null);
+                    // The two-argument form names the method to call; the one-argument form calls the method it sits on.
+                    var call = button.Label == null ? m : Members<MethodInfo>(t => t.GetMethods(Declared)).FirstOrDefault(x => x.Name == button.MethodName && x.GetParameters().Length == 0);
+                    if (GUILayout.Button(button.Label ?? button.MethodName)) call?.Invoke(target, null);
                 } else if (m.GetCustomAttribute<ToggleAttribute>() is ToggleAttribute toggle && parameters.Length == 1 && parameters[0].ParameterType == typeof(bool)) {
                     toggles.TryGetValue(m, out bool on);
                     bool now = EditorGUILayout.Toggle(toggle.Label ?? m.Name, on);

@@ -13,6 +13,7 @@ namespace UnityEngine.InputSystem
         [NonSerialized] object m_Value;
         [NonSerialized] int m_PerformedFrame;
 
+        public InputAction() { }
         public InputAction(string name = null) { m_Name = name; }
 
         public bool enabled => m_Enabled;

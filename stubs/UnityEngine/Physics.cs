@@ -1,6 +1,6 @@
 // Stand-in for Unity's physics, plainly: box colliders, the character controller's upright capsule and
 // rigidbodies as markers of a physics body. Queries (Raycast, SphereCast) hit the non-trigger colliders
-// of the layer mask; CharacterController.Move lands on the top of a collider below. No solver.
+// of the layer mask; CharacterController.Move stops at colliders' sides, undersides and tops. No solver.
 using System;
 using UnityStandIn;
 
@@ -59,27 +59,41 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Moves by motion; a downward move stops on the top of a non-trigger collider the capsule's foot passes.</summary>
+        /// <summary>Moves by motion, per axis: sideways it stops at the side of a non-trigger collider that the
+        /// capsule's height meets, upward under one above; downward it lands on a top between the new foot and
+        /// the capsule's centre, which also lifts it out of a floor it overlaps.</summary>
         public void Move(Vector3 motion)
         {
-            var start = transform.position;
+            const float skin = 0.01f;
             var (min, max) = WorldBounds();
-            float foot = min.y, newFoot = foot + motion.y;
-            isGrounded = false;
-            if (motion.y <= 0f)
+            var boxes = new System.Collections.Generic.List<(Vector3 min, Vector3 max)>();
+            foreach (Collider c in Host.FindAll(typeof(Collider), false))
+                if (c != this && !c.isTrigger && c.Live) boxes.Add(c.WorldBounds());
+            bool Overlap(float aMin, float aMax, float bMin, float bMax) => aMin < bMax && bMin < aMax;
+
+            for (int axis = 0; axis < 3; axis += 2)
             {
-                const float skin = 0.01f;
-                float bestTop = float.MinValue;
-                foreach (Collider c in Host.FindAll(typeof(Collider), false))
+                int other = 2 - axis;
+                float d = motion[axis];
+                foreach (var (bMin, bMax) in boxes)
                 {
-                    if (c == this || c.isTrigger || !c.Live) continue;
-                    var (bMin, bMax) = c.WorldBounds();
-                    bool under = min.x + motion.x < bMax.x && bMin.x < max.x + motion.x && min.z + motion.z < bMax.z && bMin.z < max.z + motion.z;
-                    if (under && bMax.y <= foot + skin && bMax.y >= newFoot && bMax.y > bestTop) bestTop = bMax.y;
+                    if (!Overlap(min.y + skin, max.y - skin, bMin.y, bMax.y) || !Overlap(min[other], max[other], bMin[other], bMax[other])) continue;
+                    if (d > 0f && bMin[axis] >= max[axis] - skin) d = Math.Min(d, Math.Max(0f, bMin[axis] - max[axis]));
+                    if (d < 0f && bMax[axis] <= min[axis] + skin) d = Math.Max(d, Math.Min(0f, bMax[axis] - min[axis]));
                 }
-                if (bestTop > float.MinValue) { motion.y = bestTop - foot; isGrounded = true; }
+                motion[axis] = d; min[axis] += d; max[axis] += d;
             }
-            transform.position = start + motion;
+
+            isGrounded = false;
+            float bestTop = float.MinValue, centre = (min.y + max.y) * 0.5f, newFoot = min.y + motion.y;
+            foreach (var (bMin, bMax) in boxes)
+            {
+                if (!Overlap(min.x, max.x, bMin.x, bMax.x) || !Overlap(min.z, max.z, bMin.z, bMax.z)) continue;
+                if (motion.y > 0f && bMin.y >= max.y - skin) motion.y = Math.Min(motion.y, Math.Max(0f, bMin.y - max.y));
+                if (motion.y <= 0f && bMax.y >= newFoot && bMax.y <= centre && bMax.y > bestTop) bestTop = bMax.y;
+            }
+            if (bestTop > float.MinValue) { motion.y = bestTop - min.y; isGrounded = true; }
+            transform.position += motion;
         }
     }
 
@@ -114,7 +128,7 @@ namespace UnityEngine
                 float tNear = float.NegativeInfinity, tFar = float.PositiveInfinity;
                 for (int i = 0; i < 3; i++)
                 {
-                    float oi = At(o, i), di = At(d, i), h = At(half, i) + radius / m.MultiplyVector(Axis(i)).magnitude;
+                    float oi = o[i], di = d[i], h = half[i] + radius / m.MultiplyVector(Axis(i)).magnitude;
                     if (Math.Abs(di) < 1e-9f) { if (Math.Abs(oi) > h) { tNear = float.PositiveInfinity; tFar = float.NegativeInfinity; break; } continue; }
                     float t1 = (-h - oi) / di, t2 = (h - oi) / di;
                     if (t1 > t2) (t1, t2) = (t2, t1);
@@ -128,7 +142,6 @@ namespace UnityEngine
             }
             return hit;
         }
-        static float At(Vector3 v, int i) => i == 0 ? v.x : i == 1 ? v.y : v.z;
         static Vector3 Axis(int i) => i == 0 ? Vector3.right : i == 1 ? Vector3.up : Vector3.forward;
     }
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace LanroBex.Tests
 {
-    /// <summary>Test component for the attributes no file uses yet: ShowIfEnum, Dropdown, MultiSelectionDropdown.</summary>
+    /// <summary>Test component for the attributes no file uses yet: ShowIfEnum, Dropdown, MultiSelectionDropdown, the two-argument Button.</summary>
     public class InspectorSample : MonoBehaviour
     {
         public enum Mode { Simple, Expert }
@@ -14,5 +14,7 @@ namespace LanroBex.Tests
         [Dropdown("NoSuchMethod")] public string broken;
 
         string[] Levels() => new[] { "Easy", "Medium", "Hard" };
+        [Button("Reset the level", "ResetLevel")] void NotCalled() => level = "Wrong";
+        void ResetLevel() => level = "Medium";
     }
 }

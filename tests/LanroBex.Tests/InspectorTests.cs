@@ -123,6 +123,11 @@ namespace LanroBex.Tests
             Assert.Contains("Toggle Activer FX: True", extended.Click("Activer FX"));
             Assert.True(Logged(LogType.Log, "Effets FX actifs : True"));
 
+            var sample = Make<InspectorSample>();
+            sample.level = "Hard";
+            new Inspector(sample).Click("Reset the level");                 // calls the method it names
+            Assert.Equal("Medium", sample.level);
+
             var sphere = Make<SphereLightSystem>();
             var inspector = new Inspector(sphere);
             Assert.Equal(new[] { "Button 🔄 Apply From Preset", "Button 💾 Save Current To Preset", "Button ➡️ Generate Sphere Mesh" },

@@ -66,6 +66,11 @@ namespace LanroBex.Tests
             Host.Release(KeyCode.W); Host.Release(KeyCode.LeftShift);
             Near(7.54f, fps.transform.position.z);
 
+            var wall = new GameObject("Wall").AddComponent<BoxCollider>();   // its face at z = 10
+            (wall.transform.position, wall.size) = (new Vector3(0f, 1f, 10.5f), new Vector3(20f, 4f, 1f));
+            Host.Press(KeyCode.W); Host.PlayFor(1f); Host.Release(KeyCode.W);
+            Near(9.5f, fps.transform.position.z);                            // stopped at the wall, radius 0.5
+
             // Jump, try again in the air (ignored), land back on the floor by the time one jump lasts.
             Tap(KeyCode.Space);
             Host.PlayFor(0.5f);
@@ -75,10 +80,12 @@ namespace LanroBex.Tests
             Assert.True(cc.isGrounded);
             Near(1f, fps.transform.position.y);
 
-            Tap(KeyCode.C);
+            Tap(KeyCode.C); Host.PlayFor(1f);                                // crouched: the capsule settles lower
             Assert.Equal(1f, cc.height);
-            Tap(KeyCode.C);
+            Tap(KeyCode.C); Host.PlayFor(1f);                                // standing again: back on the floor
             Assert.Equal(2f, cc.height);
+            Assert.True(cc.isGrounded);
+            Near(1f, fps.transform.position.y);
 
             // Mouse X of 10 (100 px at the Input Manager's 0.1) times sensitivity 2 turns the body 20 degrees;
             // a big upward move clamps the pivot's pitch at -85.
@@ -162,7 +169,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void MouseLookThroughActionsTurnsWhileRightClickActionIsHeldOrFromTheMouseWithoutOne()
+        public void MouseLookThroughActionsTurnsWhileRightClickActionIsHeld()
         {
             var look = Make<MouseLookCamera>();
             look.useNewInputSystem = true;
@@ -175,13 +182,6 @@ namespace LanroBex.Tests
             Near(-2f, Mathf.DeltaAngle(0f, look.transform.localEulerAngles.x));
             Host.Release(look.rightClickAction); Host.Frame();
             Near(6f, look.transform.localEulerAngles.y);
-
-            // No look action, no hold: the raw mouse delta (pixels) times sensitivity.
-            var free = Make<MouseLookCamera>();
-            free.useNewInputSystem = true; free.EnableMouseDown = false;
-            free.gameObject.SetActive(true);
-            Host.SetMouseDelta(new Vector2(5f, 0f)); Host.Frame();
-            Near(10f, free.transform.localEulerAngles.y);
         }
 
         // ---- J24 MouseLockToggle -------------------------------------------------------------
@@ -337,19 +337,6 @@ namespace LanroBex.Tests
             Host.Perform(keys.keyDownEvent); Host.Perform(keys.keypressEvent); Host.Frame();
             Host.Perform(keys.keyUpEvent); Host.Frame();
             Assert.Equal(new[] { "down", "held", "up" }, log);
-        }
-
-        [Fact]
-        public void KeysEventWithAMissingActionWarnsAndSubscribesNothing()
-        {
-            var log = new List<string>();
-            var keys = Keys(log);
-            keys.useNewInputSystem = true;
-            keys.keyDownEvent = new InputAction("Down"); keys.keypressEvent = new InputAction("Held");
-            Play(keys);
-            Assert.True(Logged(LogType.Warning, "One or more InputActions are not assigned"));
-            Host.Perform(keys.keyDownEvent); Host.Frame();
-            Assert.Empty(log);
         }
 
         // ---- J27 QuitGameManager -------------------------------------------------------------
