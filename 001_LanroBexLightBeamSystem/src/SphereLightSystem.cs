@@ -128,6 +128,7 @@ namespace LanroBex.LightBeamSystem
 
         private MeshRenderer _renderer;
         private MaterialPropertyBlock _block;
+        private Mesh _mesh;
 
         void OnEnable()
         {
@@ -172,18 +173,15 @@ namespace LanroBex.LightBeamSystem
 
         void OnValidate()
         {
-            if (Application.isPlaying)
-            {
-                // Runs only in play mode, so edits in edit mode don't regenerate the mesh or push
-                // shader values from here.
-                SafeApplyPresetAndGenerate();
-            }
+            // Runs in edit and play mode, so the editor preview follows every change.
+            SafeApplyPresetAndGenerate();
         }
 
         void Start()
         {
-            // Pushes the current field values to the renderer once at startup, since OnValidate
-            // does nothing outside play mode.
+            // Builds the mesh and pushes the current field values once at startup, since
+            // OnValidate never runs in a built player.
+            GenerateMesh();
             UpdateMaterial();
         }
 
@@ -222,7 +220,13 @@ namespace LanroBex.LightBeamSystem
             var meshFilter = GetComponent<MeshFilter>();
             if (meshFilter == null) return;
 
-            var mesh = new Mesh();
+            // The mesh of the previous call is destroyed, so regenerating leaks none.
+            if (_mesh != null)
+            {
+                if (Application.isPlaying) Destroy(_mesh);
+                else DestroyImmediate(_mesh);
+            }
+            var mesh = _mesh = new Mesh();
             mesh.name = "SphereMesh";
 
             // The extra row and column come from the duplicated seam and poles. With 32 by 16
@@ -284,7 +288,6 @@ namespace LanroBex.LightBeamSystem
             // Bounds must be recalculated after the vertices are replaced, or culling would use
             // the stale bounds.
             mesh.RecalculateBounds();
-            // A new Mesh is created on every call and replaces the previous sharedMesh.
             meshFilter.sharedMesh = mesh;
         }
 

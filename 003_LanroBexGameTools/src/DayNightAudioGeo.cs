@@ -109,8 +109,9 @@ namespace LanroBex.GameTools
         // ------------------------------------------------------------
         private Coroutine _fadeCo;
         /// <summary>
-        /// Set once both loops have been started and cleared only by StopAllAudio; while set,
-        /// StartLoopsIfNeeded never restarts playback or re-randomizes the start position.
+        /// Set once both loops have been started and cleared by StopAllAudio or by deactivating the
+        /// object (which stops its sources); while set, StartLoopsIfNeeded never restarts playback
+        /// or re-randomizes the start position.
         /// </summary>
         private bool _isPlaying;
         /// <summary>
@@ -165,6 +166,9 @@ namespace LanroBex.GameTools
                 cycle.onDayBegan.RemoveListener(OnDayBegan);
                 cycle.onNightBegan.RemoveListener(OnNightBegan);
             }
+
+            // A deactivated object stops its sources, so the next enable must play the loops again.
+            if (!gameObject.activeInHierarchy) _isPlaying = false;
         }
 
         void Update()

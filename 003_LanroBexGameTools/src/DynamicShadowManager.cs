@@ -32,7 +32,7 @@ namespace LanroBex.GameTools
         [HideInInspector] public string teamDummy1;
 
         private Light[] sceneLights;
-        private HashSet<Light> shadowCasters = new HashSet<Light>();
+        private Dictionary<Light, LightShadows> shadowCasters = new Dictionary<Light, LightShadows>();
 
         /// <summary>
         /// Only lights that had shadows turned on at Start are managed, and lights added afterwards
@@ -46,9 +46,9 @@ namespace LanroBex.GameTools
             shadowCasters.Clear();
             foreach (Light l in sceneLights)
             {
-                // The original shadow casters are kept in a set because Update sets a light's
-                // shadows to None, and a later pass must still be able to find it.
-                if (l != null && l.shadows != LightShadows.None) shadowCasters.Add(l);
+                // The original shadow casters are kept with their shadow type because Update sets a
+                // light's shadows to None, and a later pass must still find it and restore its type.
+                if (l != null && l.shadows != LightShadows.None) shadowCasters[l] = l.shadows;
             }
 
             if (mainCamera == null)
@@ -77,7 +77,7 @@ namespace LanroBex.GameTools
             foreach (Light l in sceneLights)
             {
                 if (l == null) continue;
-                if (shadowCasters.Contains(l))
+                if (shadowCasters.TryGetValue(l, out LightShadows shadowType))
                 {
                     // 🔥 Distance calculation from main camera
                     float distance = Vector3.Distance(mainCamera.transform.position, l.transform.position);
@@ -85,13 +85,14 @@ namespace LanroBex.GameTools
                     // 🔥 Shadow activation/disabling based on distance
                     if (distance > maxShadowDistance)
                     {
-                        l.shadows = LightShadows.None;
+                        // Play mode only: switched off in the edited scene, the light would be saved
+                        // without shadows and the next Start would leave it unmanaged.
+                        if (Application.isPlaying) l.shadows = LightShadows.None;
                     }
                     else
                     {
-                        // Any light back in range becomes Soft, whatever shadow type it had
-                        // before.
-                        l.shadows = LightShadows.Soft; // Use Soft shadows
+                        // A light back in range gets the shadow type it had at Start.
+                        l.shadows = shadowType;
 
                         // 🔥 Updated shadow resolution settings for distributed lights
                         l.shadowCustomResolution = distance > lowResDistanceThreshold

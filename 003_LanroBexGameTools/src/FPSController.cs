@@ -216,7 +216,7 @@ namespace LanroBex.GameTools
                 float yOffset = Mathf.Sin(headBobTimer) * headBobAmplitude * effectiveBob;
                 // The sideways sway runs at half the vertical rate, so one left-right sweep spans
                 // two vertical bobs, as in a two-step gait.
-                float xOffset = Mathf.Cos(headBobTimer * 0.5f) * headBobAmplitude * 0.5f * effectiveBob;
+                float xOffset = Mathf.Sin(headBobTimer * 0.5f) * headBobAmplitude * 0.5f * effectiveBob;
                 // Roll is not scaled by the run multiplier, so it always stays within plus or
                 // minus headBobRollAmplitude.
                 rollZ = Mathf.Sin(headBobTimer) * headBobRollAmplitude;
@@ -337,15 +337,12 @@ namespace LanroBex.GameTools
         #region Enable/Disable
         private void OnDisable()
         {
-            // This checks the flag's current value, so switching useNewInputSystem while enabled
-            // can leave actions enabled.
-            if (useNewInputSystem)
-            {
-                moveAction?.Disable();
-                jumpAction?.Disable();
-                crouchAction?.Disable();
-                runAction?.Disable();
-            }
+            // Disabled whatever the flag holds now, so switching useNewInputSystem while enabled
+            // leaves no action enabled.
+            moveAction?.Disable();
+            jumpAction?.Disable();
+            crouchAction?.Disable();
+            runAction?.Disable();
         }
         #endregion
 

@@ -107,10 +107,14 @@ namespace LanroBex.GameTools
         float _cachedOutdoorDensity = -1f;
 
         /// <summary>
-        /// Counts player enters not yet matched by exits. It only changes when
-        /// supportOverlappingZones is on, so in non-overlap mode it stays 0.
+        /// Counts player enters not yet matched by exits. In non-overlap mode it is only 1 (inside)
+        /// or 0 (outside).
         /// </summary>
         int _insideCount;
+        /// <summary>
+        /// Factor of the last cap applied, so the cap loop can recover the uncapped density.
+        /// </summary>
+        float _capFactor = 1f;
         Transform _playerT;
 
         // Reflection types (resolved lazily, no hard URP dependency)
@@ -163,8 +167,7 @@ namespace LanroBex.GameTools
             // player body rather than a child collider.
             _playerT = other.attachedRigidbody ? other.attachedRigidbody.transform : other.transform;
 
-            if (supportOverlappingZones)
-                _insideCount++;
+            _insideCount = supportOverlappingZones ? _insideCount + 1 : 1;
 
             // Enter edge-trigger only (if overlap: first increment)
             if (_insideCount == 1 || !supportOverlappingZones)
@@ -179,8 +182,7 @@ namespace LanroBex.GameTools
             if (!other.CompareTag(playerTag))
                 return;
 
-            if (supportOverlappingZones)
-                _insideCount = Mathf.Max(0, _insideCount - 1);
+            _insideCount = supportOverlappingZones ? Mathf.Max(0, _insideCount - 1) : 0;
 
             // Exit edge-trigger when stack hits 0 (or always in non-overlap mode)
             if (_insideCount == 0 || !supportOverlappingZones)
@@ -236,8 +238,7 @@ namespace LanroBex.GameTools
                 float u = fadeCurve.Evaluate(t);
                 float dBase = Mathf.Lerp(startDensity, endDensity, u);
 
-                // The ceiling cap only applies while the player is counted inside. In non-overlap
-                // mode the count is 0, so the cap is skipped here.
+                // The ceiling cap only applies while the player is counted inside.
                 float dFinal = (_insideCount > 0 && enableRaycastCap)
                     ? ApplyCap(dBase)
                     : dBase;
@@ -366,12 +367,13 @@ namespace LanroBex.GameTools
                 factor = Mathf.Lerp(minCapFactor, 1f, t);
             }
 
-            if (reinterpretAsBase && hit)
+            if (reinterpretAsBase)
             {
-                // Reverse the multiplication to preserve intended 'base' when changing target
-                return (factor > 0.0001f ? baseDensity / factor : baseDensity) * factor;
+                // Reverse the last cap's multiplication to recover the intended 'base', then apply the new factor
+                baseDensity = _capFactor > 0.0001f ? baseDensity / _capFactor : baseDensity;
             }
 
+            _capFactor = factor;
             return baseDensity * factor;
         }
 

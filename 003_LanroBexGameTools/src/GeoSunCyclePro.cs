@@ -445,7 +445,10 @@ namespace LanroBex.GameTools
             presetAsset.longitude = longitude;
             presetAsset.overrideNorthAzimuthOffset = true;
             presetAsset.northAzimuthOffset = northAzimuthOffset;
-
+#if UNITY_EDITOR
+            // Marks the asset changed so the editor writes it to disk.
+            UnityEditor.EditorUtility.SetDirty(presetAsset);
+#endif
 
             Debug.Log("[GeoSunCyclePro] Saved current settings to preset asset.");
         }

@@ -94,21 +94,18 @@ namespace LanroBex.GameTools
 
         private void OnDisable()
         {
-            if (useNewInputSystem)
-            {
-                // These lines run without the null check that OnEnable uses, so an unassigned
-                // action here throws while disabling.
-                keypressEvent.performed -= OnKeypressPerformed;
-                keyDownEvent.performed -= OnKeyDownPerformed;
-                keyUpEvent.performed -= OnKeyUpPerformed;
+            // These lines run without the null check that OnEnable uses, so an unassigned
+            // action here throws while disabling.
+            keypressEvent.performed -= OnKeypressPerformed;
+            keyDownEvent.performed -= OnKeyDownPerformed;
+            keyUpEvent.performed -= OnKeyUpPerformed;
 
-                keypressEvent.Disable();
-                keyDownEvent.Disable();
-                keyUpEvent.Disable();
+            keypressEvent.Disable();
+            keyDownEvent.Disable();
+            keyUpEvent.Disable();
 
-                if (showDebugLogs)
-                    Debug.Log("[KeysEvent] InputActions disabled in OnDisable.");
-            }
+            if (showDebugLogs)
+                Debug.Log("[KeysEvent] InputActions disabled in OnDisable.");
         }
 
         private void Update()

@@ -66,13 +66,10 @@ namespace LanroBex.GameTools
 
         private void OnDisable()
         {
-            if (useNewInputSystem)
-            {
-                lockAction.performed -= OnLockPerformed;
-                unlockAction.performed -= OnUnlockPerformed;
-                lockAction.Disable();
-                unlockAction.Disable();
-            }
+            lockAction.performed -= OnLockPerformed;
+            unlockAction.performed -= OnUnlockPerformed;
+            lockAction.Disable();
+            unlockAction.Disable();
         }
 
         private void OnLockPerformed(InputAction.CallbackContext ctx)

@@ -197,23 +197,20 @@ namespace LanroBex.GameTools
 
         private void OnDisable()
         {
-            if (useNewInputSystem)
+            if (lookAction != null)
+                lookAction.Disable();
+
+            // The callbacks are removed even if they were never added, which is harmless
+            // because removing a missing delegate has no effect.
+            if (rightClickAction != null)
             {
-                if (lookAction != null)
-                    lookAction.Disable();
-
-                // The callbacks are removed even if they were never added, which is harmless
-                // because removing a missing delegate has no effect.
-                if (rightClickAction != null)
-                {
-                    rightClickAction.started -= OnRightClickStarted;
-                    rightClickAction.canceled -= OnRightClickCanceled;
-                    rightClickAction.Disable();
-                }
-
-                if (showDebugLogs)
-                    Debug.Log("[MouseLookCamera] Input system actions disabled.");
+                rightClickAction.started -= OnRightClickStarted;
+                rightClickAction.canceled -= OnRightClickCanceled;
+                rightClickAction.Disable();
             }
+
+            if (showDebugLogs)
+                Debug.Log("[MouseLookCamera] Input system actions disabled.");
         }
 
         private void OnRightClickStarted(InputAction.CallbackContext ctx)

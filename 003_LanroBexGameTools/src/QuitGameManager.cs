@@ -51,8 +51,8 @@ namespace LanroBex.GameTools
 
         private void OnEnable()
         {
-            // Both actions must be assigned when the flag is on. OnDisable only unhooks them if
-            // the flag still holds, so keep it unchanged while the component is enabled.
+            // Both actions must be assigned when the flag is on. OnDisable unhooks them whatever
+            // the flag holds then.
             if (useNewInputSystem)
             {
                 quitAction.Enable();
@@ -65,16 +65,13 @@ namespace LanroBex.GameTools
 
         private void OnDisable()
         {
-            if (useNewInputSystem)
-            {
-                // Removing the handlers here pairs with the += in OnEnable, so repeated enable
-                // cycles do not stack duplicate callbacks.
-                quitAction.performed -= OnQuitPerformed;
-                returnToMenuAction.performed -= OnReturnToMenuPerformed;
+            // Removing the handlers here pairs with the += in OnEnable, so repeated enable
+            // cycles do not stack duplicate callbacks.
+            quitAction.performed -= OnQuitPerformed;
+            returnToMenuAction.performed -= OnReturnToMenuPerformed;
 
-                quitAction.Disable();
-                returnToMenuAction.Disable();
-            }
+            quitAction.Disable();
+            returnToMenuAction.Disable();
         }
 
         private void OnQuitPerformed(UnityEngine.InputSystem.InputAction.CallbackContext ctx)

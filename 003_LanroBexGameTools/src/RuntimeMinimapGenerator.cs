@@ -246,12 +246,9 @@ namespace LanroBex.GameTools
 
         void OnDisable()
         {
-            // Disable input actions when using the new input system
-            if (useNewInputSystem && enableZoom)
-            {
-                zoomInAction?.Disable();
-                zoomOutAction?.Disable();
-            }
+            // Disable input actions, whatever the flags hold now
+            zoomInAction?.Disable();
+            zoomOutAction?.Disable();
 
             UnsubscribeFogCallbacks();
         }
@@ -532,7 +529,7 @@ namespace LanroBex.GameTools
                 if (_playerIconRect == null)
                 {
                     Debug.LogError("[RuntimeMinimap] Player icon prefab must be a UI element with RectTransform.");
-                    Destroy(go);
+                    DestroyImmediate(go);
                     return;
                 }
             }
@@ -605,7 +602,7 @@ namespace LanroBex.GameTools
             if (!iconRect)
             {
                 Debug.LogError("[RuntimeMinimap] iconPrefab must be a UI element with RectTransform! Problem with '" + iconGO.name + "'");
-                Destroy(iconGO);
+                DestroyImmediate(iconGO);
                 return;
             }
 

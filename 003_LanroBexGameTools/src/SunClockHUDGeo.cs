@@ -295,7 +295,8 @@ namespace LanroBex.GameTools
             // 2) Inversion visuelle si demandée
             bool displayDay = invertIconVisual ? !eventDay : eventDay;
 
-            _isDay = displayDay;
+            // The logical state is kept, so a later redraw from it does not invert it again.
+            _isDay = eventDay;
             _isDayKnown = true;
 
             // 3) Blend twilight (optionnel) – on fournit un 0..1 pour le tint

@@ -59,9 +59,10 @@ namespace LanroBex.GameTools
             // Nothing is spawned without a prefab, so exit and LateUpdate then find no tooltip and
             // do nothing.
             if (tooltipPrefab == null) return;
-            // With no canvas override the tooltip goes under the hierarchy root, which must be a
-            // canvas for it to render as UI.
-            Transform parent = parentCanvas ? parentCanvas.transform : transform.root;
+            // With no canvas override the tooltip goes under the root canvas above this element,
+            // or under the hierarchy root when there is none.
+            Canvas ownCanvas = GetComponentInParent<Canvas>();
+            Transform parent = parentCanvas ? parentCanvas.transform : ownCanvas ? ownCanvas.rootCanvas.transform : transform.root;
             // A second enter without an exit spawns another copy and loses the reference to the
             // first, which then never gets destroyed.
             currentTooltip = Instantiate(tooltipPrefab, parent);
@@ -89,6 +90,12 @@ namespace LanroBex.GameTools
         }
 
         public void OnPointerExit(PointerEventData eventData)
+        {
+            DestroyTooltip();
+        }
+
+        // An element disabled or destroyed while hovered gets no exit, so its tooltip goes here.
+        void OnDisable()
         {
             DestroyTooltip();
         }

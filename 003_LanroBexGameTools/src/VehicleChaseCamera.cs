@@ -183,8 +183,8 @@ namespace LanroBex.GameTools
         {
             if (useNewInputSystem)
             {
-                // Bound only if useNewInputSystem is true when enabled; toggling it while enabled
-                // leaves the handlers unbalanced with OnDisable.
+                // Bound only if useNewInputSystem is true when enabled; OnDisable unbinds them
+                // whatever the flag holds then.
                 if (nextViewAction != null) { nextViewAction.performed += OnNextView; nextViewAction.Enable(); }
                 if (prevViewAction != null) { prevViewAction.performed += OnPrevView; prevViewAction.Enable(); }
             }
@@ -193,11 +193,8 @@ namespace LanroBex.GameTools
 
         void OnDisable()
         {
-            if (useNewInputSystem)
-            {
-                if (nextViewAction != null) { nextViewAction.performed -= OnNextView; nextViewAction.Disable(); }
-                if (prevViewAction != null) { prevViewAction.performed -= OnPrevView; prevViewAction.Disable(); }
-            }
+            if (nextViewAction != null) { nextViewAction.performed -= OnNextView; nextViewAction.Disable(); }
+            if (prevViewAction != null) { prevViewAction.performed -= OnPrevView; prevViewAction.Disable(); }
         }
 
         void LateUpdate()
@@ -237,7 +234,7 @@ namespace LanroBex.GameTools
                 _currentYaw = Mathf.SmoothDampAngle(_currentYaw, targetYaw, ref _yawVel, v.rotationSnapTime);
 
             // --- Distance smoothing
-            _smoothedDistance = Mathf.SmoothDampAngle(_smoothedDistance, v.distance, ref _distVel, v.distanceSmoothTime);
+            _smoothedDistance = Mathf.SmoothDamp(_smoothedDistance, v.distance, ref _distVel, v.distanceSmoothTime);
 
             // --- Base look-at
             Vector3 lookOrigin = pivot.position + new Vector3(0f, v.lookAtHeight, 0f);
@@ -294,9 +291,7 @@ namespace LanroBex.GameTools
             float fullDist = Mathf.Max(minCollisionDistance, dir.magnitude);
             if (fullDist <= 0.0001f) return desiredCamPos;
 
-            // Divided by the clamped distance, so dir is shorter than unit length when the real
-            // gap was under the minimum.
-            dir /= fullDist; // normalize
+            dir = dir.normalized;
 
             // Initialize from full distance if needed
             if (_collisionDistance < 0f)

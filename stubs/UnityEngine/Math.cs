@@ -322,22 +322,24 @@ namespace UnityEngine
             return d > 180f ? d - 360f : d;
         }
 
-        // Critically damped spring towards target the short way round (the usual game smoothing) over
-        // this frame's deltaTime, velocity kept by the caller.
+        // Critically damped spring towards target (the usual game smoothing) over this frame's
+        // deltaTime, velocity kept by the caller; the Angle form goes the short way round.
         public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
+            => SmoothDamp(current, current + DeltaAngle(current, target), ref currentVelocity, smoothTime);
+
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
         {
             float deltaTime = Time.deltaTime;
             smoothTime = Max(0.0001f, smoothTime);
             float omega = 2f / smoothTime, x = omega * deltaTime;
             float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float goal = current + DeltaAngle(current, target), change = current - goal;
-            target = current - change;
+            float change = current - target;
             float temp = (currentVelocity + omega * change) * deltaTime;
             currentVelocity = (currentVelocity - omega * temp) * exp;
             float output = target + (change + temp) * exp;
-            if (goal - current > 0f == output > goal)
+            if (target - current > 0f == output > target)
             {
-                output = goal;
+                output = target;
                 currentVelocity = 0f;
             }
             return output;

@@ -116,6 +116,17 @@ namespace UnityEngine
         RenderMode m_RenderMode;
 
         public RenderMode renderMode { get => m_RenderMode; set { m_RenderMode = value; Drive(); } }
+        /// <summary>The outermost canvas among this one and the canvases above it.</summary>
+        public Canvas rootCanvas
+        {
+            get
+            {
+                var root = this;
+                for (var t = transform.parent; t != null; t = t.parent)
+                    if (t.GetComponent<Canvas>() is Canvas c) root = c;
+                return root;
+            }
+        }
 
         /// <summary>A root canvas (screen space overlay, the only mode here) covers the screen: its rect is
         /// the screen's size, centred on the screen's middle in world (pixel) units, at scale 1.</summary>

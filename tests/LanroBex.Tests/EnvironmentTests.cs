@@ -300,6 +300,10 @@ namespace LanroBex.Tests
             audio.RestartFromCurrentState();
             Assert.True(day.isPlaying && night.isPlaying);
             Assert.Equal((1f, 0f), (day.volume, night.volume));
+
+            audio.gameObject.SetActive(false); Host.Frame(0.25f);   // deactivating stops the sources
+            audio.playOnEnable = true; audio.gameObject.SetActive(true);
+            Assert.True(day.isPlaying && night.isPlaying);
         }
     }
 }

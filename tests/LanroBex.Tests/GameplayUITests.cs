@@ -150,6 +150,8 @@ namespace LanroBex.Tests
             Host.PointerEnter(load.gameObject);
             Assert.True(Logged(LogType.Warning, "No Text component found"));
             Assert.NotNull(canvas.transform.Find("Load_Tooltip"));
+            load.gameObject.SetActive(false); Host.Frame();                  // hidden while hovered: no exit comes
+            Assert.Null(canvas.transform.Find("Load_Tooltip"));
         }
 
         [Fact]

@@ -77,11 +77,13 @@ namespace LanroBex.Tests
             }
             Light near = Lamp(10f, LightShadows.Hard), middle = Lamp(40f, LightShadows.Soft), far = Lamp(80f, LightShadows.Soft), none = Lamp(5f, LightShadows.None);
             var manager = Make<DynamicShadowManager>();                    // camera left empty: the main one is used
-            Host.EnterPlayMode();
             manager.gameObject.SetActive(true);
             Host.Frame();
+            Assert.Equal(LightShadows.Soft, far.shadows);                  // edit mode: the scene keeps its shadows
+            Host.EnterPlayMode();
+            Host.Frame();
             Assert.Same(cam, manager.mainCamera);
-            Assert.Equal((LightShadows.Soft, 2048), (near.shadows, near.shadowCustomResolution));
+            Assert.Equal((LightShadows.Hard, 2048), (near.shadows, near.shadowCustomResolution));
             Assert.Equal((LightShadows.Soft, 512), (middle.shadows, middle.shadowCustomResolution));
             Assert.Equal(LightShadows.None, far.shadows);
             Assert.Equal(LightShadows.None, none.shadows);                 // never cast shadows: left alone
@@ -185,6 +187,9 @@ namespace LanroBex.Tests
             ceiling.gameObject.SetActive(true);                             // 1.8 m above the ray's start
             Density(0f); Host.PlayFor(1.5f, 0.25f);
             Assert.Equal(0.01f * 0.7f, RenderSettings.fogDensity, 5);       // factor lerps 0.25..1 by 1.8 / 3
+            ceiling.transform.position = new Vector3(0f, 1.3f, 0f);        // lowered while inside: 1.1 m
+            Host.PlayFor(0.5f, 0.25f);
+            Assert.Equal(0.01f * 0.525f, RenderSettings.fogDensity, 5);
 
             Density(10f);
             (RenderSettings.fogDensity, RenderSettings.fogColor) = (0.2f, new Color(0f, 0f, 0f, 1f));

@@ -65,6 +65,7 @@ namespace LanroBex.Tests
             Assert.Equal(new Color(0f, 1f, 1f, 1f), b.GetColor("_EdgeColor"));
             Assert.Same(Texture2D.whiteTexture, b.GetTexture("_MainTex"));
             Assert.Equal(9f, shared.GetFloat("_GlowIntensity"));
+            Assert.Equal(561, MeshOf(s).vertexCount);                      // the mesh is built at Start too, as in a player
         }
 
         [Fact]
@@ -118,14 +119,15 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J4_InEditModeAValueChangeAppliesNothing()
+        public void J4_InEditModeAValueChangeAlsoAppliesAndRebuilds()
         {
             var s = Make<SphereLightSystem>();
             s.gameObject.SetActive(true);
             s.preset = Preset.Neon;
             Host.Validate(s);
-            Assert.Equal(0.5f, s.radius);
-            Assert.Null(MeshOf(s));
+            Assert.Equal(0.09f, s.radius);
+            Assert.Equal(0.18f, MeshOf(s).bounds.size.x, 4);
+            Assert.Equal(7f, Block(s).GetFloat("_GlowIntensity"));
         }
 
         [Fact]
