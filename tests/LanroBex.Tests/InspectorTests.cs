@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LanroBex.Tests
 {
-    /// <summary>J6-J10: the inspector of the 002 attributes (002_LanroBexEditorTools/Editor) drawn by the editor's
+    /// <summary>J6-J10: the inspector of the 002 attributes (LanroBex/EditorTools/Editor) drawn by the editor's
     /// inspector window for the 004 samples, SphereLightSystem and VehicleChaseCamera.</summary>
     public class InspectorTests : SceneTest
     {
