@@ -84,7 +84,7 @@ static class Program
         Console.WriteLine($"Sphere light mesh: {mesh.vertexCount} vertices, {mesh.triangles.Length} indices");
         Console.WriteLine($"Cursor: {Cursor.lockState}, visible {Cursor.visible}");
 
-        // The editor's inspector for a 004 sample, and one of its buttons clicked.
+        // The editor's inspector for a sample component, and one of its buttons clicked.
         var sample = new GameObject("Sample").AddComponent<EditorExampleFull>();
         var inspector = new Inspector(sample);
         Console.WriteLine("--- Inspector of EditorExampleFull");

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LanroBex.Tests
 {
-    /// <summary>The sun cycle, its preset, clock HUD and day/night audio (J11-J16).</summary>
+    /// <summary>The sun cycle, its preset, clock HUD and day/night audio.</summary>
     public class EnvironmentTests : SceneTest
     {
         /// <summary>A directional sun and a cycle on Paris, 21 June (UTC+1, DST on).</summary>
@@ -31,7 +31,7 @@ namespace LanroBex.Tests
         static void Near(float expected, float actual, float tolerance = 0.5f) => Assert.InRange(actual, expected - tolerance, expected + tolerance);
 
         [Fact]
-        public void J11_SunFromPlaceDateAndTime()
+        public void SunFromPlaceDateAndTime()
         {
             var cycle = Cycle(14f, out var sun);
             cycle.colorByElevation = new Gradient { colorKeys = new[] { new GradientColorKey(new Color(0f, 0f, 1f), 0f), new GradientColorKey(Color.white, 1f) } };
@@ -71,7 +71,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J12_ClockRunsAndRaisesTimeEvents()
+        public void ClockRunsAndRaisesTimeEvents()
         {
             var cycle = Cycle(6.975f, out _);                       // 06:58:30
             cycle.dayLengthSeconds = 1440f;                         // one game minute per second
@@ -103,7 +103,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J12_DayAndNightEventsWithHysteresisGapAndInversion()
+        public void DayAndNightEventsWithHysteresisGapAndInversion()
         {
             var cycle = Cycle(3f, out _);
             cycle.lockSliderInPlay = true;
@@ -132,7 +132,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J13_PresetPlacesSystemTimeAndSkyboxYaw()
+        public void PresetPlacesSystemTimeAndSkyboxYaw()
         {
             var cycle = Cycle(12f, out var sun);
             var sky = new Material(Host.RegisterShader("Skybox/Panoramic", "_Rotation"));
@@ -171,7 +171,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J14_NormalizeNoonRebuildsADimNoonOnly()
+        public void NormalizeNoonRebuildsADimNoonOnly()
         {
             var preset = ScriptableObject.CreateInstance<GeoSunPreset>();
             var good = preset.intensityByElevation;
@@ -193,7 +193,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J15_SunClockHudTextIconAndAnchor()
+        public void SunClockHudTextIconAndAnchor()
         {
             var cycle = Cycle(13.5f, out var sun);
             cycle.runSimulatedClock = false;
@@ -250,7 +250,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J16_DayNightAudioLoopsCrossfadeAndSfx()
+        public void DayNightAudioLoopsCrossfadeAndSfx()
         {
             var cycle = Cycle(12f, out _);
             cycle.lockSliderInPlay = true; cycle.minTransitionGapSeconds = 0f;

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace LanroBex.Tests
 {
-    /// <summary>Jobs J28-J34: minimap, tooltip, splash, timers, trigger events, group switcher, mover.</summary>
+    /// <summary>Minimap, tooltip, splash, timers, trigger events, group switcher, mover.</summary>
     public class GameplayUITests : SceneTest
     {
         static void Near(Vector3 expected, Vector3 actual, float tol = 1e-3f)

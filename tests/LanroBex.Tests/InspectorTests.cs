@@ -7,15 +7,15 @@ using Xunit;
 
 namespace LanroBex.Tests
 {
-    /// <summary>J6-J10: the inspector of the 002 attributes (LanroBex/EditorTools/Editor) drawn by the editor's
-    /// inspector window for the 004 samples, SphereLightSystem and VehicleChaseCamera.</summary>
+    /// <summary>The inspector of the EditorTools attributes (LanroBex/EditorTools/Editor) drawn by the editor's
+    /// inspector window for the sample components, SphereLightSystem and VehicleChaseCamera.</summary>
     public class InspectorTests : SceneTest
     {
 
         static string[] After(string[] lines, string line, int count) => lines.SkipWhile(l => l != line).Skip(1).Take(count).ToArray();
 
         [Fact]
-        public void J6_DecorationsDrawnWithTextsAndColoursFootersIncluded()
+        public void DecorationsDrawnWithTextsAndColoursFootersIncluded()
         {
             var lines = new Inspector(Make<ExampleEditorAttributes>()).Draw();
             Assert.Equal("Box 🔊 Audio Settings [icon logo 20px, text #FFFFFF, bg #1E90FF, MiddleCenter, 20px]", lines[0]);
@@ -33,7 +33,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J7_ConditionsShowFieldsOnlyWhileTheNamedFieldHasTheWantedValue()
+        public void ConditionsShowFieldsOnlyWhileTheNamedFieldHasTheWantedValue()
         {
             var full = Make<EditorExampleFull>();
             var inspector = new Inspector(full);
@@ -57,7 +57,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J8_FoldoutGathersItsFieldsAndTabsShowTheSelectedTab()
+        public void FoldoutGathersItsFieldsAndTabsShowTheSelectedTab()
         {
             var full = Make<EditorExampleFull>();
             full.activerFX = true;
@@ -80,7 +80,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J9_FieldWidgets()
+        public void FieldWidgets()
         {
             var extended = Make<EditorExampleExtended>();
             extended.plageValeurs = new Vector2(-20f, 150f);
@@ -114,7 +114,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J10_ButtonsAndTogglesCallTheirMethods()
+        public void ButtonsAndTogglesCallTheirMethods()
         {
             new Inspector(Make<EditorExampleFull>()).Click("Afficher un message");
             Assert.True(Logged(LogType.Log, "Salut Marcel !"));

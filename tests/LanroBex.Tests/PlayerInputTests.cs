@@ -9,7 +9,7 @@ using Xunit;
 
 namespace LanroBex.Tests
 {
-    /// <summary>Jobs J22-J27: the player controller, cameras and input tools, driven by keys, mouse and actions.</summary>
+    /// <summary>The player controller, cameras and input tools, driven by keys, mouse and actions.</summary>
     public class PlayerInputTests : SceneTest
     {
         static void Near(float expected, float actual, float tolerance = 0.01f)
@@ -20,7 +20,7 @@ namespace LanroBex.Tests
         static void Tap(KeyCode key) { Host.Press(key); Host.Frame(); Host.Release(key); Host.Frame(); }
         static void Play<T>(T component) where T : Component { Host.EnterPlayMode(); component.gameObject.SetActive(true); }
 
-        // ---- J22 FPSController ---------------------------------------------------------------
+        // ---- FPSController ------------------------------------------------------------------
         // A player standing on a 100 m floor whose top is y = 0; the capsule (height 2) has its foot there.
         static FPSController Player(bool withPivot = true)
         {
@@ -142,7 +142,7 @@ namespace LanroBex.Tests
             Assert.False(fps.moveAction.enabled);
         }
 
-        // ---- J23 MouseLookCamera -------------------------------------------------------------
+        // ---- MouseLookCamera ----------------------------------------------------------------
         [Fact]
         public void MouseLookTurnsOnlyWhileRightButtonIsHeldAndClamps()
         {
@@ -184,7 +184,7 @@ namespace LanroBex.Tests
             Near(6f, look.transform.localEulerAngles.y);
         }
 
-        // ---- J24 MouseLockToggle -------------------------------------------------------------
+        // ---- MouseLockToggle ----------------------------------------------------------------
         [Fact]
         public void MouseLockToggleLocksOnTheChosenButtonAndUnlocksOnTheKey()
         {
@@ -219,7 +219,7 @@ namespace LanroBex.Tests
             Assert.True(Cursor.visible);
         }
 
-        // ---- J25 VehicleChaseCamera ----------------------------------------------------------
+        // ---- VehicleChaseCamera -------------------------------------------------------------
         // A car on layer 8 with its own box; the camera with two views: 10 m back and 3 up, 4 back and 1 up.
         static VehicleChaseCamera Chase(out Transform car)
         {
@@ -299,7 +299,7 @@ namespace LanroBex.Tests
             Near(cam.transform.position, Gizmos.drawn[0].b);
         }
 
-        // ---- J26 KeysEvent -------------------------------------------------------------------
+        // ---- KeysEvent ----------------------------------------------------------------------
         static KeysEvent Keys(List<string> log)
         {
             var keys = Make<KeysEvent>();
@@ -339,7 +339,7 @@ namespace LanroBex.Tests
             Assert.Equal(new[] { "down", "held", "up" }, log);
         }
 
-        // ---- J27 QuitGameManager -------------------------------------------------------------
+        // ---- QuitGameManager ----------------------------------------------------------------
         [Fact]
         public void QuitGameManagerQuitsAndLoadsTheMenuFromKeysOrSkipsAnEmptyName()
         {

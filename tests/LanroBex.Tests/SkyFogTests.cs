@@ -6,7 +6,7 @@ using Xunit;
 
 namespace LanroBex.Tests
 {
-    /// <summary>Skybox, shadows and fog on the Built-in pipeline (J17-J21); the URP paths are in UrpTests.</summary>
+    /// <summary>Skybox, shadows and fog on the Built-in pipeline; the URP paths are in UrpTests.</summary>
     public class SkyFogTests : SceneTest
     {
         static Transform Body(string name, string tag, Vector3 at)
@@ -20,7 +20,7 @@ namespace LanroBex.Tests
         static string[] Drawn() => Gizmos.drawn.Select(d => d.shape).ToArray();
 
         [Fact]
-        public void J17_SkyboxAppliedRotatedAnimatedAndMatchedToSun()
+        public void SkyboxAppliedRotatedAnimatedAndMatchedToSun()
         {
             var panoramic = Host.RegisterShader("Skybox/Panoramic", "_Rotation", "_Exposure");
             SkyboxApplier Applier(SkyboxApplier.ApplyMode when)
@@ -65,7 +65,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J18_ShadowsByDistanceFromTheMainCamera()
+        public void ShadowsByDistanceFromTheMainCamera()
         {
             var cam = new GameObject("Cam") { tag = "MainCamera" }.AddComponent<Camera>();
             cam.transform.position = new Vector3(0f, 2f, 0f);
@@ -101,7 +101,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J19_PunchySkyOnBuiltInTurnsOnExponentialFog()
+        public void PunchySkyOnBuiltInTurnsOnExponentialFog()
         {
             var preset = Make<PunchySkyVolumePreset>();
             (preset.fogColor, preset.ambientIntensity, preset.reflectionIntensity) = (Color.red, 1.3f, 0.6f);
@@ -118,7 +118,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J20_FogZoneSwitchesFogForThePlayerOnly()
+        public void FogZoneSwitchesFogForThePlayerOnly()
         {
             var zone = Make<FogZone>();                                     // added in the editor: Reset
             var box = zone.GetComponent<BoxCollider>();
@@ -154,7 +154,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J21_FogZoneFaderFadesCountsCapsAndRestores()
+        public void FogZoneFaderFadesCountsCapsAndRestores()
         {
             var fader = Make<FogZoneFader>();
             fader.GetComponent<BoxCollider>().size = new Vector3(6f, 4f, 6f);

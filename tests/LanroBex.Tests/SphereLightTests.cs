@@ -24,7 +24,7 @@ namespace LanroBex.Tests
         static Mesh MeshOf(SphereLightSystem s) => s.GetComponent<MeshFilter>().sharedMesh;
 
         [Fact]
-        public void J1_GenerateMeshBuildsTheSphereAndStretchesOnlyItsHeight()
+        public void GenerateMeshBuildsTheSphereAndStretchesOnlyItsHeight()
         {
             var s = Make<SphereLightSystem>();
             s.GenerateMesh();
@@ -46,7 +46,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J2_StartPushesEveryValueThroughThePropertyBlock()
+        public void StartPushesEveryValueThroughThePropertyBlock()
         {
             var s = Make<SphereLightSystem>();
             s.glowIntensity = 5f; s.coreRange = 0.5f; s.color = Color.red;
@@ -69,7 +69,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J3_EnableGeneratesAMaterialOnlyWhenTheRendererHasNone()
+        public void EnableGeneratesAMaterialOnlyWhenTheRendererHasNone()
         {
             var s = Make<SphereLightSystem>();
             s.gameObject.SetActive(true);
@@ -86,7 +86,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J4_InPlayModeAValueChangeAppliesThePresetThenRebuilds()
+        public void InPlayModeAValueChangeAppliesThePresetThenRebuilds()
         {
             var s = Make<SphereLightSystem>();
             s.selectedPresetName = "";
@@ -119,7 +119,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J4_InEditModeAValueChangeAlsoAppliesAndRebuilds()
+        public void InEditModeAValueChangeAlsoAppliesAndRebuilds()
         {
             var s = Make<SphereLightSystem>();
             s.gameObject.SetActive(true);
@@ -131,7 +131,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J5_SavedPresetComesBackByButtonAndByNameInPlayMode()
+        public void SavedPresetComesBackByButtonAndByNameInPlayMode()
         {
             var s = Make<SphereLightSystem>();
             s.gameObject.SetActive(true);

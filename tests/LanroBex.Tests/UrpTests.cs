@@ -9,7 +9,8 @@ using Xunit;
 
 namespace LanroBex.Tests
 {
-    /// <summary>The URP paths of J19, J20, J21 and J28, in a project that uses the Universal Render Pipeline.</summary>
+    /// <summary>The URP paths of Punchy Sky, the fog zone, its fader and the minimap, in a project that
+    /// uses the Universal Render Pipeline.</summary>
     public class UrpTests : SceneTest
     {
         public UrpTests()
@@ -38,7 +39,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J19_ApplyNowBuildsGlobalVolumeAndReusesIt()
+        public void ApplyNowBuildsGlobalVolumeAndReusesIt()
         {
             var preset = Make<PunchySkyVolumePreset>();
             preset.urpVolumePriority = 50f;
@@ -72,7 +73,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J20_FogZoneTogglesAssignedVolume()
+        public void FogZoneTogglesAssignedVolume()
         {
             var volume = MakeVolume(true, 0.02f);
             var zone = Make<FogZone>();
@@ -94,7 +95,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J21_FaderFindsGlobalVolumeAndFadesItsFog()
+        public void FaderFindsGlobalVolumeAndFadesItsFog()
         {
             MakeVolume(false, 0.09f);
             var global = MakeVolume(true, 0.05f);
@@ -125,7 +126,7 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void J28_MinimapCameraSkipsPostAndVolumesAndFogOnlyWhileItRenders()
+        public void MinimapCameraSkipsPostAndVolumesAndFogOnlyWhileItRenders()
         {
             var main = new GameObject("Main") { tag = "MainCamera" }.AddComponent<Camera>();
             var minimap = Make<RuntimeMinimapGenerator>();
