@@ -346,9 +346,7 @@ namespace LanroBex.GameTools
 
         public void GetVisibleClock(out int H, out int M)
         {
-            SecondsToHMS(_simSeconds, out var h, out var m, out _);
-            H = h;
-            M = m;
+            SecondsToHMS(_simSeconds, out H, out M, out _);
         }
 
         public string GetFormattedTime(int hour, int minute)
@@ -564,7 +562,7 @@ namespace LanroBex.GameTools
             var t = (JD - 2451545.0) / 36525.0;
 
             const float deg2rad = Mathf.Deg2Rad;
-            const float rad2Deg = 57.29578f;
+            const float rad2Deg = Mathf.Rad2Deg;
 
             double M = deg2rad * (float)(357.52911 + t * (35999.05029 - 0.0001537 * t));
             double L0 = deg2rad * (float)(280.46646 + t * (36000.76983 + t * 0.0003032));
@@ -581,10 +579,10 @@ namespace LanroBex.GameTools
 
             var y = System.Math.Tan(obliquity / 2);
             y *= y;
-            var EET = 229.18312072753906 * (float)(y * System.Math.Sin(2 * L0)
-                                                   - 0.5 * y * y * System.Math.Sin(4 * L0));
+            var equationOfTime = 229.18312072753906 * (float)(y * System.Math.Sin(2 * L0)
+                                                              - 0.5 * y * y * System.Math.Sin(4 * L0));
             // convert time of day to degrees
-            var tof = ((utc.Hour * 60.0 + utc.Minute + utc.Second / 60.0 + EET + 4.0 * lonDeg) %
+            var tof = ((utc.Hour * 60.0 + utc.Minute + utc.Second / 60.0 + equationOfTime + 4.0 * lonDeg) %
                        1440.0 + 1440.0) % 1440.0;
             double hourAngle = deg2rad * (float)(tof / 4 - 180.0);
 
@@ -613,8 +611,7 @@ namespace LanroBex.GameTools
             var a = (14 - M) / 12;
             var y2 = Y + 4800 - a;
             var m2 = M + 12 * a - 3;
-            double JDN = D + (153 * m2 + 2) / 5 + 365 * y2 + y2 / 4 - y2 / 100 + y2 / 400 - 32045 - 0.5;
-            return JDN;
+            return D + (153 * m2 + 2) / 5 + 365 * y2 + y2 / 4 - y2 / 100 + y2 / 400 - 32045 - 0.5;
         }
 
         private void EmitDayNightEvent(bool isDay)
@@ -644,8 +641,8 @@ namespace LanroBex.GameTools
         public float GetElevation01Current()
         {
             if (sunLight == null) return 0f;
-            var up = -sunLight.transform.forward;
-            return Mathf.Clamp01(Vector3.Dot(up, Vector3.up) * 0.5f + 0.5f);
+            var toSun = -sunLight.transform.forward;
+            return Mathf.Clamp01(Vector3.Dot(toSun, Vector3.up) * 0.5f + 0.5f);
         }
         #endregion
     }
