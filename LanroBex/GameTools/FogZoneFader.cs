@@ -448,8 +448,7 @@ namespace LanroBex.GameTools
 
                 if (addGeneric != null)
                 {
-                    var genericTypeParam = _tFogURP;
-                    var closed = addGeneric.MakeGenericMethod(genericTypeParam);
+                    var closed = addGeneric.MakeGenericMethod(_tFogURP);
                     foundFog = closed.Invoke(profile, new object[] { true }); // overrides = true
                 }
             }
@@ -587,9 +586,8 @@ namespace LanroBex.GameTools
             var col = GetComponent<BoxCollider>();
             if (!col) return;
 
-            var xform = transform;
             var m = Gizmos.matrix;
-            Gizmos.matrix = xform.localToWorldMatrix;
+            Gizmos.matrix = transform.localToWorldMatrix;
 
             Gizmos.color = gizmoColor;
             Gizmos.DrawCube(col.center, col.size);

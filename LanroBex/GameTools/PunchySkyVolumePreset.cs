@@ -113,7 +113,7 @@ namespace LanroBex.GameTools
             {
                 // Created in memory only, not saved as an asset. Assigning it back lets later
                 // calls reuse it.
-                profile = (ScriptableObject)ScriptableObject.CreateInstance(volumeProfileType);
+                profile = ScriptableObject.CreateInstance(volumeProfileType);
                 presetProfile = profile;
             }
 
