@@ -145,7 +145,7 @@ namespace LanroBex.GameTools
         }
 
         /// <summary>
-        /// Gère le comportement de toggle ou déclenche l we event standard.
+        /// Gère le comportement de toggle ou déclenche l’event standard.
         /// Appelé par l’ancien système et par le nouveau système.
         /// </summary>
         private void HandleKeyPress()
