@@ -56,7 +56,5 @@ namespace UnityEngine.Rendering
         public void Override(T x) { overrideState = true; value = x; }
     }
 
-    public class BoolParameter : VolumeParameter<bool> { public BoolParameter(bool value) : base(value) { } }
     public class FloatParameter : VolumeParameter<float> { public FloatParameter(float value) : base(value) { } }
-    public class ColorParameter : VolumeParameter<Color> { public ColorParameter(Color value) : base(value) { } }
 }

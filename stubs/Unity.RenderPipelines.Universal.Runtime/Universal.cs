@@ -33,14 +33,4 @@ namespace UnityEngine.Rendering.Universal
         public FloatParameter intensity = new FloatParameter(0f);
         public FloatParameter smoothness = new FloatParameter(0.2f);
     }
-
-    /// <summary>Volume fog, under the name and members the project looks up.</summary>
-    public sealed class Fog : VolumeComponent
-    {
-        public BoolParameter enabled = new BoolParameter(false);
-        public ColorParameter tint = new ColorParameter(Color.white);
-        public FloatParameter density = new FloatParameter(0f);
-        public FloatParameter start = new FloatParameter(0f);
-        public FloatParameter end = new FloatParameter(100f);
-    }
 }

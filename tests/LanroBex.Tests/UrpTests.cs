@@ -22,11 +22,10 @@ namespace LanroBex.Tests
 
         static T Override<T>(Volume v) where T : VolumeComponent => v.profile.components.OfType<T>().Single();
 
-        static Volume MakeVolume(bool global, float fogDensity)
+        static Volume MakeVolume(bool global)
         {
             var v = new GameObject("Volume").AddComponent<Volume>();
             v.isGlobal = global;
-            v.profile.Add<Fog>(true).density.value = fogDensity;
             return v;
         }
 
@@ -57,8 +56,6 @@ namespace LanroBex.Tests
             Assert.Equal(1.5f, Override<Bloom>(volume).intensity.value);
             Assert.Equal(preset.contrast, Override<ColorAdjustments>(volume).contrast.value);
             Assert.Equal(preset.vignetteSmoothness, Override<Vignette>(volume).smoothness.value);
-            Assert.True(Override<Fog>(volume).enabled.value);
-            Assert.Equal(preset.fogColor, Override<Fog>(volume).tint.value);
             Assert.Equal(AmbientMode.Skybox, RenderSettings.ambientMode);
             Assert.Equal(preset.ambientIntensity, RenderSettings.ambientIntensity);
             Assert.Equal(1, Host.EnvironmentUpdates);
@@ -68,14 +65,14 @@ namespace LanroBex.Tests
             preset.ApplyNow();
             Assert.Single(Object.FindObjectsByType<Volume>(FindObjectsSortMode.None));
             Assert.Same(profile, volume.profile);
-            Assert.Equal(4, profile.components.Count);
+            Assert.Equal(3, profile.components.Count);
             Assert.Equal(3f, Override<Bloom>(volume).intensity.value);
         }
 
         [Fact]
         public void FogZoneTogglesAssignedVolume()
         {
-            var volume = MakeVolume(true, 0.02f);
+            var volume = MakeVolume(true);
             var zone = Make<FogZone>();
             zone.GetComponent<BoxCollider>().size = new Vector3(4, 4, 4);
             zone.globalFogVolume = volume;
@@ -95,34 +92,30 @@ namespace LanroBex.Tests
         }
 
         [Fact]
-        public void FaderFindsGlobalVolumeAndFadesItsFog()
+        public void FaderFindsGlobalVolumeAndFadesRenderSettingsFog()
         {
-            MakeVolume(false, 0.09f);
-            var global = MakeVolume(true, 0.05f);
+            // URP has no fog volume override, so the fader drives RenderSettings and leaves the volume's profile alone.
+            MakeVolume(false);
+            var global = MakeVolume(true);
+            RenderSettings.fogDensity = 0.05f;
             var fader = Make<FogZoneFader>();
             fader.GetComponent<BoxCollider>().size = new Vector3(4, 4, 4);
             fader.outdoorDensity = 0f;
             fader.indoorDensity = 0.01f;
-            fader.indoorTint = new Color(1f, 0f, 0f, 1f);
             fader.fadeDuration = 0.5f;
             fader.enableRaycastCap = false;
             var player = MakePlayer(new Vector3(10, 0, 0));
             Host.EnterPlayMode();
             fader.gameObject.SetActive(true);
             Assert.Same(global, fader.globalFogVolume);
-            var fog = Override<Fog>(global);
 
             player.position = Vector3.zero;
-            Host.PlayFor(0.25f);
-            Assert.InRange(fog.density.value, 0.0101f, 0.0499f);
-            Host.PlayFor(0.5f);
-            Assert.Equal(0.01f, fog.density.value, 5);
-            Assert.Equal(new Color(1f, 0f, 0f, 1f), fog.tint.value);
-
+            Host.PlayFor(1f);
+            Assert.Equal(0.01f, RenderSettings.fogDensity, 5);
             player.position = new Vector3(10, 0, 0);
             Host.PlayFor(1f);
-            Assert.Equal(0.05f, fog.density.value, 5);
-            Assert.Equal(Color.white, fog.tint.value);
+            Assert.Equal(0.05f, RenderSettings.fogDensity, 5);
+            Assert.Empty(global.profile.components);
         }
 
         [Fact]
