@@ -579,8 +579,8 @@ namespace LanroBex.GameTools
 
             var y = System.Math.Tan(obliquity / 2);
             y *= y;
-            var equationOfTime = 229.18312072753906 * (float)(y * System.Math.Sin(2 * L0)
-                                                              - 0.5 * y * y * System.Math.Sin(4 * L0));
+            var equationOfTime = 4.0 * rad2Deg * (float)(y * System.Math.Sin(2 * L0)
+                                                         - 0.5 * y * y * System.Math.Sin(4 * L0));
             // convert time of day to degrees
             var tof = ((utc.Hour * 60.0 + utc.Minute + utc.Second / 60.0 + equationOfTime + 4.0 * lonDeg) %
                        1440.0 + 1440.0) % 1440.0;

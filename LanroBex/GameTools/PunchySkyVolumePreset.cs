@@ -100,7 +100,7 @@ namespace LanroBex.GameTools
                 // Stored back into targetVolume so later calls reuse this object instead of
                 // creating another.
                 var go = new GameObject("Global Volume - Punchy Sky") { layer = 0 };
-                volumeComp = (Component)go.AddComponent(volumeType);
+                volumeComp = go.AddComponent(volumeType);
                 targetVolume = volumeComp;
             }
 
